@@ -191,6 +191,14 @@ namespace RpsObeGenerator
         }
 
         /// <summary>
+        /// Closes the modal dialog with DialogResult.OK. Call it on the UI thread.
+        /// </summary>
+        public void EndProgress()
+        {
+            this.DialogResult = DialogResult.OK;
+        }
+
+        /// <summary>
         /// Safe to call from any thread. Off the UI thread the call is re-posted with BeginInvoke
         /// and returns without waiting, so updates may land slightly later.
         /// </summary>

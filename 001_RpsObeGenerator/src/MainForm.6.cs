@@ -138,7 +138,7 @@ namespace RpsObeGenerator
             {
                 // The first weight row whose description contains the short code wins. For
                 // example, shortCode "Tugas 2" matches a row described as "Tugas 2 - Proyek".
-                BobotItem found = _rps.BobotPenilaianList.Find(b => b.Deskripsi.Contains(shortCode));
+                BobotItem found = _rps.BobotPenilaianList.Find(b => b.BentukPenilaian.Contains(shortCode));
                 // A weight of zero or less in the plan does not override the default.
                 if (found != null && found.BobotTotal > 0)
                 {
@@ -414,11 +414,9 @@ namespace RpsObeGenerator
 
             bgWorker.DoWork += (s, ev) =>
             {
-                // The result is either a single SoalFormData or a whole RpsData. The completed
-                // handler branches on which one it gets.
-                ev.Result = SoalAiEngine.GeminiClient.GenerateSoalQuestions(
-                    _rps, currentJenis, currentBentuk, currentTgl, currentWkt, currentSft,
-                    currentLevel, currentJmlSoal, currentBahasa, currentCustomStimulus, apiKey, model);
+                ev.Result = SoalAiEngine.GenerateNaskahSoal(
+                    _rps, currentJenis, currentTgl, currentWkt, currentSft, currentBentuk,
+                    currentLevel, currentBahasa, currentJmlSoal, useCloud, apiKey, model, currentCustomStimulus);
             };
 
             // This handler runs back on the UI thread, so it can update controls and _rps
@@ -431,75 +429,17 @@ namespace RpsObeGenerator
                     statusLabel.Text = "Gagal menyusun soal.";
                     string err = ev.Error.GetBaseException().Message;
                     // Shows the innermost exception's message, with its type name as the title.
-                    UIHelper.ShowModernMessage(this, err, ev.Error.GetBaseException().GetType().Name);
-                }
-                else if (ev.Result is SoalFormData)
-                {
-                    SoalFormData s_data = (SoalFormData)ev.Result;
-                    // A direct SoalFormData result is always appended, even when an entry of the
-                    // same type and format already exists.
-                    _rps.AsesmenKelasItems.Add(s_data);
-                    statusLabel.Text = "Berhasil menyusun Lembar Soal OBE: " + s_data.JenisAsesmen;
-                    UIHelper.ShowModernMessage(this, "Naskah Soal & Evaluasi OBE Berhasil Disusun!\n\n" +
-                        "Jenis Asesmen: " + s_data.JenisAsesmen + "\n" +
-                        "Bentuk Evaluasi: " + s_data.BentukSoal + "\n\n" +
-                        "Cetak Soal kini akan tampil dengan Header KOP yang elegan dan Tabel Statistik Keterkaitan.", "Sukses");
-                    RefreshAllPreviews();
-
-                    // Refresh Portfolio preview
-                    TabPage tabPreviewPortfolioInstance = null;
-                    TabPage tabPreviewFullInstance = null;
-                    // The preview tabs are found by their caption, so renaming a tab stops its
-                    // refresh without any error.
-                    foreach (TabPage tp in tabControlMain.TabPages)
-                    {
-                        if (tp.Text == "Preview Portfolio") tabPreviewPortfolioInstance = tp;
-                        if (tp.Text == "Preview Full RPS") tabPreviewFullInstance = tp;
-                    }
-                    if (tabPreviewPortfolioInstance != null) RefreshPortfolio(tabPreviewPortfolioInstance);
-                    if (tabPreviewFullInstance != null) RefreshFullPreviewDoc(tabPreviewFullInstance);
+                    MessageBox.Show(this, err, ev.Error.GetBaseException().GetType().Name);
                 }
                 else
                 {
-                    RpsData generatedRps = (RpsData)ev.Result;
-                    // For an RpsData result, only the first generated item is taken.
-                    generatedRps.BuildSoalAiFromBobot();
-                    SoalFormData s_data = null;
-                    if (generatedRps.AsesmenKelasItems != null && generatedRps.AsesmenKelasItems.Count > 0)
-                    {
-                        s_data = generatedRps.AsesmenKelasItems[0];
-                        
-                        // An entry with the same type and format is replaced instead of added, so
-                        // regenerating does not pile up copies.
-                        bool exists = _rps.AsesmenKelasItems.Exists(a => a.JenisAsesmen == s_data.JenisAsesmen && a.BentukSoal == s_data.BentukSoal);
-                        if (!exists)
-                        {
-                            _rps.AsesmenKelasItems.Add(s_data);
-                        }
-                        else
-                        {
-                            int idx = _rps.AsesmenKelasItems.FindIndex(a => a.JenisAsesmen == s_data.JenisAsesmen && a.BentukSoal == s_data.BentukSoal);
-                            if (idx >= 0) _rps.AsesmenKelasItems[idx] = s_data;
-                        }
-                    }
-
-                    statusLabel.Text = "Berhasil menyusun Lembar Soal OBE: " + s_data.JenisAsesmen;
-                    UIHelper.ShowModernMessage(this, "Naskah Soal & Evaluasi OBE Berhasil Disusun!\n\n" +
-                        "Jenis Asesmen: " + s_data.JenisAsesmen + "\n" +
-                        "Bentuk Evaluasi: " + s_data.BentukSoal + "\n\n" +
+                    _currentNaskah = (NaskahSoalData)ev.Result;
+                    statusLabel.Text = "Berhasil menyusun Lembar Soal OBE: " + _currentNaskah.JenisAsesmen;
+                    RenderNaskahSoalToUi(_currentNaskah);
+                    MessageBox.Show(this, "Naskah Soal & Evaluasi OBE Berhasil Disusun!\n\n" +
+                        "Jenis Asesmen: " + _currentNaskah.JenisAsesmen + "\n" +
+                        "Bentuk Evaluasi: " + _currentNaskah.BentukSoal + "\n\n" +
                         "Cetak Soal kini akan tampil dengan Header KOP yang elegan dan Tabel Statistik Keterkaitan.", "Sukses");
-                    RefreshAllPreviews();
-
-                    // Refresh Portfolio preview
-                    TabPage tabPreviewPortfolioInstance = null;
-                    TabPage tabPreviewFullInstance = null;
-                    foreach (TabPage tp in tabControlMain.TabPages)
-                    {
-                        if (tp.Text == "Preview Portfolio") tabPreviewPortfolioInstance = tp;
-                        if (tp.Text == "Preview Full RPS") tabPreviewFullInstance = tp;
-                    }
-                    if (tabPreviewPortfolioInstance != null) RefreshPortfolio(tabPreviewPortfolioInstance);
-                    if (tabPreviewFullInstance != null) RefreshFullPreviewDoc(tabPreviewFullInstance);
                 }
             };
 

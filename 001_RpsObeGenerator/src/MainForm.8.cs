@@ -593,7 +593,7 @@ namespace RpsObeGenerator
         /// <summary>
         /// Runs workAction on a background thread while the progress dialog is shown modally, so
         /// the UI thread keeps pumping messages. The work receives a callback that forwards status
-        /// text to dlg.UpdateSecondaryStatus. Returns true only when the dialog closes with
+        /// text to dlg.UpdateStatus. Returns true only when the dialog closes with
         /// DialogResult.OK. An error stored in dlg.Error is rethrown on the UI thread after the
         /// buttons are re-enabled.
         /// </summary>
@@ -614,13 +614,16 @@ namespace RpsObeGenerator
                 // goes through the dialog instead of touching form controls from the worker
                 // thread.
                 ThreadStart workAction2 = delegate {
-                    workAction(delegate(string message) { dlg.UpdateSecondaryStatus(message); });
+                    try { workAction(delegate(string message) { dlg.UpdateStatus(message); }); }
+                    catch (Exception ex) { dlg.Error = ex; }
+                    dlg.BeginInvoke(new Action(dlg.EndProgress));
                 };
                 Thread t = new Thread(workAction2);
                 // A background thread does not keep the process alive if the form closes while the
                 // AI work is still running.
                 t.IsBackground = true;
-                t.Start();
+                // Started once the dialog is shown, so the worker can post back to its handle.
+                dlg.Shown += delegate { t.Start(); };
 
                 // ShowDialog blocks here until the dialog closes, so everything below runs only
                 // after the worker has reported back through the dialog.

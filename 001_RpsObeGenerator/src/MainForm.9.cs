@@ -48,12 +48,12 @@ namespace RpsObeGenerator
                         updateStep("Meracik 16 Pertemuan (Topik, Metode, CPMK)...");
                         // The prompt is built from _rps as saved above. It must run after
                         // SaveUiToData.
-                        string prompt = GeminiService.BuildPrompt(_rps);
-                        geminiResult = GeminiService.CallGeminiApi(key, prompt, selectedModel);
+                        string prompt = AiEngine.BuildPromptForCourse(_rps);
+                        geminiResult = AiEngine.CallGeminiApi(key, selectedModel, prompt);
                         updateStep("Memvalidasi & Menyesuaikan Rubrik Bloom dengan CPMK...");
                         // Parsing writes straight into _rps. BindDataToUi below then pushes those
                         // values back to the form.
-                        parsedSuccessfully = GeminiService.ParseAndPopulateRpsData(geminiResult, _rps);
+                        parsedSuccessfully = AiEngine.ParseAndApplyAiResponse(geminiResult, _rps);
                     }
                 );
 

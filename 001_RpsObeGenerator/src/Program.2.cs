@@ -4,7 +4,7 @@ namespace RpsObeGenerator
     /// Static holder for the item generator. The method shown keeps no state, and its output
     /// depends only on its arguments.
     /// </summary>
-    public static class SoalAiEngine
+    public static partial class SoalAiEngine
     {
         /// <summary>
         /// Builds one numbered multiple-choice item as plain text. nomor is printed as the item

@@ -277,6 +277,13 @@ namespace RpsObeGenerator
 
     #region License Models & Managers
 
+    public enum LicenseStatus
+    {
+        TrialExpired,
+        LicensedActive,
+        LicensedExpired
+    }
+
     public class LicenseData
     {
         public string LicenseKey { get; set; }

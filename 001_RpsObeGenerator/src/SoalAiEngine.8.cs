@@ -173,7 +173,7 @@ namespace RpsObeGenerator
 
             // A null or empty reply from the service is returned as null, which is the signal that
             // the cloud attempt produced nothing usable.
-            string response = AiEngine.CallSelsaliaApi(apiKey, model, prompt.ToString());
+            string response = AiEngine.CallAiApi(apiKey, model, prompt.ToString());
             if (string.IsNullOrEmpty(response)) return null;
 
             string jsonStr = response.Trim();

@@ -52,7 +52,7 @@ namespace RpsObeGenerator
             reqBuilder.AppendLine("Kembalikan HANYA teks butir-butir pertanyaan bernomor secara berurutan, tanpa kata pengantar atau penutup.");
 
             string promptStr = reqBuilder.ToString();
-            string cloudResult = AiEngine.CallSelsaliaApi(apiKey, model, promptStr);
+            string cloudResult = AiEngine.CallAiApi(apiKey, model, promptStr);
 
             // An empty reply returns null rather than an empty list. So does a reply with no
             // parsed items, below.

@@ -2,6 +2,18 @@ using System;
 
 namespace RpsObeGenerator
 {
+    public enum AcademicDomain
+    {
+        General,
+        Informatics,
+        Engineering,
+        BusinessEconomics,
+        LawSocial,
+        Education,
+        HealthMedical,
+        LiteratureLanguage
+    }
+
     public static partial class SoalAiEngine
     {
         /// <summary>

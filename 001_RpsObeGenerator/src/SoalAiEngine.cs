@@ -252,7 +252,7 @@ namespace RpsObeGenerator
                 // The weight component is found by substring match of the short assessment label,
                 // and the first match in the RPS grading list wins. A match with BobotTotal of 0
                 // or less is treated as no match, and the default weights apply.
-                var item = rps.BobotPenilaianList.FirstOrDefault(x => x.Komponen.IndexOf(shortJ, StringComparison.OrdinalIgnoreCase) >= 0);
+                var item = rps.BobotPenilaianList.FirstOrDefault(x => x.BentukPenilaian.IndexOf(shortJ, StringComparison.OrdinalIgnoreCase) >= 0);
                 if (item != null && item.BobotTotal > 0)
                 {
                     weight = item.BobotTotal;
@@ -288,10 +288,8 @@ namespace RpsObeGenerator
                 TugasItem tugas = null;
                 if (rps.TugasList != null && rps.TugasList.Count > 0)
                 {
-                    // The task is matched by a substring of its number in KodeTugas, so tugasNum 1
-                    // also matches a code containing "10" or "11". The first match in list order
-                    // wins.
-                    tugas = rps.TugasList.FirstOrDefault(x => x.KodeTugas.IndexOf(tugasNum.ToString(), StringComparison.OrdinalIgnoreCase) >= 0);
+                    // The task is matched by its number. The first match in list order wins.
+                    tugas = rps.TugasList.FirstOrDefault(x => x.Nomor == tugasNum);
                     // Positional fallback: task number n takes the n-th list entry. Nothing guards
                     // a tugasNum below 1 here, so this relies on ExtractTugasNumber returning at
                     // least 1.

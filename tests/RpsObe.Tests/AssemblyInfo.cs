@@ -1,0 +1,4 @@
+using Xunit;
+
+// WinForms under Mono crashes when tests run in parallel.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
