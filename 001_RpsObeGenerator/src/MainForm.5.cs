@@ -246,8 +246,9 @@ namespace RpsObeGenerator
                 // are left alone.
                 if (h > 100)
                 {
-                    if (splitSoal.Panel1.Height < 10) splitSoal.Panel1.Height = Math.Max(20, (int)(h * 0.40));
-                    if (splitSoal.Panel2.Height < 10) splitSoal.Panel2.Height = Math.Max(20, h - splitSoal.Panel1.Height - splitSoal.SplitterWidth);
+                    // A SplitterPanel's height cannot be set; the splitter distance sizes both.
+                    if (splitSoal.Panel1.Height < 10) splitSoal.SplitterDistance = Math.Max(20, (int)(h * 0.40));
+                    if (splitSoal.Panel2.Height < 10) splitSoal.SplitterDistance = h - splitSoal.SplitterWidth - Math.Max(20, h - splitSoal.Panel1.Height - splitSoal.SplitterWidth);
                 }
             };
 

@@ -380,7 +380,9 @@ namespace RpsObeGenerator
             gridCpmk.Rows.Clear();
             if (_rps.CpmkList != null)
             {
-                foreach (var cpmk in _rps.CpmkList)
+                // A copy is walked: under Mono, Rows.Add raises CellValueChanged, whose sync
+                // rebuilds CpmkList.
+                foreach (var cpmk in _rps.CpmkList.ToArray())
                 {
                     gridCpmk.Rows.Add(cpmk.Kode, cpmk.Deskripsi, cpmk.CplTerkait);
                 }
