@@ -1808,7 +1808,7 @@ namespace RpsObeGenerator
                 else model = "google/" + model;
             }
 
-            string url = "https://core.snifoxai.com/v1/chat/completions";
+            string url = (Environment.GetEnvironmentVariable("RPS_OBE_SNIFOX_URL") ?? "https://core.snifoxai.com") + "/v1/chat/completions";
             var webReq = (System.Net.HttpWebRequest)System.Net.WebRequest.Create(url);
             webReq.Method = "POST";
             webReq.ContentType = "application/json";
@@ -2280,7 +2280,7 @@ namespace RpsObeGenerator
 
             // The key travels in the query string, not in a header. This endpoint accepts it in
             // that form.
-            string url = string.Format("https://generativelanguage.googleapis.com/v1beta/models/{0}:generateContent?key={1}", model, apiKey);
+            string url = string.Format((Environment.GetEnvironmentVariable("RPS_OBE_GEMINI_URL") ?? "https://generativelanguage.googleapis.com") + "/v1beta/models/{0}:generateContent?key={1}", model, apiKey);
             var webReq = (System.Net.HttpWebRequest)System.Net.WebRequest.Create(url);
             webReq.Method = "POST";
             webReq.ContentType = "application/json";

@@ -410,7 +410,7 @@ namespace RpsObeGenerator
 
             bool useCloud = rbGeminiAi.Checked;
             string apiKey = txtGeminiKey.Text.Trim();
-            string model = cmbModel.Text;
+            string model = cmbModel.Text.Split(' ')[0];
 
             bgWorker.DoWork += (s, ev) =>
             {

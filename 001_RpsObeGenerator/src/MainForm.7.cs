@@ -318,7 +318,7 @@ namespace RpsObeGenerator
             int startButir = GetNextStartButirNumber(_currentNaskah);
             bool useGemini = rbGeminiAi.Checked;
             string apiKey = txtGeminiKey.Text.Trim();
-            string model = cmbModel.Text;
+            string model = cmbModel.Text.Split(' ')[0];
 
             using (var dlg = new TambahSoalDialog(_rps, currentNomor, startButir, useGemini, apiKey, model))
             {
@@ -365,7 +365,7 @@ namespace RpsObeGenerator
 
             bool useGemini = rbGeminiAi.Checked;
             string apiKey = txtGeminiKey.Text.Trim();
-            string model = cmbModel.Text;
+            string model = cmbModel.Text.Split(' ')[0];
 
             using (var dlg = new TambahSoalDialog(_rps, soalToEdit, useGemini, apiKey, model))
             {
@@ -588,7 +588,7 @@ namespace RpsObeGenerator
                     jumlah,
                     rbGeminiAi.Checked,
                     txtGeminiKey.Text.Trim(),
-                    cmbModel.Text);
+                    cmbModel.Text.Split(' ')[0]);
                 RenderNaskahSoalToUi(_currentNaskah);
             }
 
@@ -646,7 +646,7 @@ namespace RpsObeGenerator
                     jumlah,
                     rbGeminiAi.Checked,
                     txtGeminiKey.Text.Trim(),
-                    cmbModel.Text,
+                    cmbModel.Text.Split(' ')[0],
                     customKasus);
                 RenderNaskahSoalToUi(_currentNaskah);
             }

@@ -32,7 +32,7 @@ namespace RpsObeGenerator
                     jumlah,
                     rbGeminiAi.Checked,
                     txtGeminiKey.Text.Trim(),
-                    cmbModel.Text
+                    cmbModel.Text.Split(' ')[0]
                 );
                 RenderNaskahSoalToUi(_currentNaskah);
             }
@@ -73,7 +73,7 @@ namespace RpsObeGenerator
                     jumlah,
                     rbGeminiAi.Checked,
                     txtGeminiKey.Text.Trim(),
-                    cmbModel.Text
+                    cmbModel.Text.Split(' ')[0]
                 );
                 RenderNaskahSoalToUi(_currentNaskah);
             }

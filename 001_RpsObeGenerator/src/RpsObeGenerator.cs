@@ -306,8 +306,8 @@ namespace RpsObeGenerator
     public static class LicenseManager
     {
         private const string SALT = "YOUR_HWID_SALT";
-        private const string ACTIVATE_URL = "https://license.example/api/activate.php";
-        private const string VERIFY_URL = "https://license.example/api/verify.php";
+        private static string ACTIVATE_URL { get { return (Environment.GetEnvironmentVariable("RPS_OBE_LICENSE_URL") ?? "https://license.example") + "/api/activate.php"; } }
+        private static string VERIFY_URL { get { return (Environment.GetEnvironmentVariable("RPS_OBE_LICENSE_URL") ?? "https://license.example") + "/api/verify.php"; } }
         private const int TRIAL_DAYS = 3;
 
         private static string _cachedHwid = null;

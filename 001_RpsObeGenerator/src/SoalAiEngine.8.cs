@@ -243,14 +243,14 @@ namespace RpsObeGenerator
             PopulateTableRows(skItem.Tabel2Rows, data, "tabel2_rows");
             PopulateTableRows(skItem.Tabel3Rows, data, "tabel3_rows");
 
-            if (data.ContainsKey("soal") && data["soal"] is object[])
+            if (data.ContainsKey("soal") && data["soal"] is System.Collections.IList)
             {
-                object[] arr = (object[])data["soal"];
+                System.Collections.IList arr = (System.Collections.IList)data["soal"];
                 int currentStartButir = 1;
                 // Entries that are not JSON objects are skipped, but "Nomor" still uses the array
                 // index, so a skipped entry leaves a gap in question numbers while item numbering
                 // continues without one.
-                for (int i = 0; i < arr.Length; i++)
+                for (int i = 0; i < arr.Count; i++)
                 {
                     if (arr[i] is Dictionary<string, object>)
                     {
@@ -259,16 +259,16 @@ namespace RpsObeGenerator
                         // of 100; with 3 questions that is 33, so the shares total 99 and the
                         // remainder is dropped. An empty "soal" array never reaches this line, so
                         // the division never sees zero.
-                        int bobot = s.ContainsKey("bobot") ? Convert.ToInt32(s["bobot"]) : (100 / arr.Length);
+                        int bobot = s.ContainsKey("bobot") ? Convert.ToInt32(s["bobot"]) : (100 / arr.Count);
                         string cpmk = s.ContainsKey("cpmk") ? Convert.ToString(s["cpmk"]) : "CPMK " + (i + 1);
                         string deskripsiCpmk = s.ContainsKey("deskripsi_cpmk") ? Convert.ToString(s["deskripsi_cpmk"]) : "";
                         string indikator = s.ContainsKey("indikator") ? Convert.ToString(s["indikator"]) : "";
                         string pengantar = s.ContainsKey("pengantar") ? Convert.ToString(s["pengantar"]) : "";
 
                         List<string> butirList = new List<string>();
-                        if (s.ContainsKey("butir") && s["butir"] is object[])
+                        if (s.ContainsKey("butir") && s["butir"] is System.Collections.IList)
                         {
-                            foreach (object b in (object[])s["butir"])
+                            foreach (object b in (System.Collections.IList)s["butir"])
                             {
                                 butirList.Add(Convert.ToString(b));
                             }

@@ -258,19 +258,20 @@ namespace RpsObeGenerator
 
         private static void PopulateTableRows(List<string[]> targetList, Dictionary<string, object> dict, string key)
         {
-            // JSON arrays deserialized by JavaScriptSerializer arrive as object[]. Rows that are
+            // JSON arrays deserialized by JavaScriptSerializer arrive as ArrayList (Mono) or object[],
+            // depending on the runtime, so they are read as IList. Rows that are
             // not arrays are skipped, and a missing key adds nothing.
-            if (dict.ContainsKey(key) && dict[key] is object[])
+            if (dict.ContainsKey(key) && dict[key] is System.Collections.IList)
             {
-                object[] rowsArr = (object[])dict[key];
-                for (int i = 0; i < rowsArr.Length; i++)
+                System.Collections.IList rowsArr = (System.Collections.IList)dict[key];
+                for (int i = 0; i < rowsArr.Count; i++)
                 {
                     object rowObj = rowsArr[i];
-                    if (rowObj is object[])
+                    if (rowObj is System.Collections.IList)
                     {
                         // Convert.ToString turns null cells into empty strings and numbers into
                         // text using the current culture.
-                        string[] cells = ((object[])rowObj).Select(c => Convert.ToString(c)).ToArray();
+                        string[] cells = ((System.Collections.IList)rowObj).Cast<object>().Select(c => Convert.ToString(c)).ToArray();
                         targetList.Add(cells);
                     }
                 }
