@@ -657,14 +657,15 @@ namespace RpsObeGenerator
             if (body == null) return;
 
             XmlNode startPara = null;
-            foreach (XmlNode child in body.ChildNodes)
+            XmlNodeList bodyTables = body.SelectNodes("./w:tbl", ns);
+            for (XmlNode child = bodyTables[bodyTables.Count - 1]; child != null; child = child.NextSibling)
             {
                 if (child.LocalName == "p" && child.InnerText != null)
                 {
                     string text = child.InnerText.Trim();
-                    // The first paragraph that contains any of these words becomes the heading.
-                    // "KUIS" matches case-insensitively anywhere in the text, so an earlier
-                    // paragraph that mentions it can be picked.
+                    // The first paragraph after the last body table that contains any of these
+                    // words (case-insensitively) becomes the heading, so the "NASKAH SOAL: KUIS"
+                    // header line and the notices above the tables are never picked.
                     if (text.IndexOf("QUESTIONS BELOW", StringComparison.OrdinalIgnoreCase) >= 0 ||
                         text.IndexOf("SOAL UJIAN", StringComparison.OrdinalIgnoreCase) >= 0 ||
                         text.IndexOf("PENUGASAN", StringComparison.OrdinalIgnoreCase) >= 0 ||
