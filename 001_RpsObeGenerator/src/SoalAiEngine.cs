@@ -238,11 +238,10 @@ namespace RpsObeGenerator
             bool isKuis = naskah.JenisAsesmen.IndexOf("Kuis", StringComparison.OrdinalIgnoreCase) >= 0;
             bool isUAS = naskah.JenisAsesmen.IndexOf("UAS", StringComparison.OrdinalIgnoreCase) >= 0;
 
-            // Form detection accepts both Indonesian and English labels. If both multiple-choice
-            // and "Campuran" appear, the text is built as multiple choice, because that branch is
-            // tested first.
-            bool isMultipleChoice = naskah.BentukSoal.IndexOf("Pilihan Ganda", StringComparison.OrdinalIgnoreCase) >= 0 || naskah.BentukSoal.IndexOf("Multiple Choice", StringComparison.OrdinalIgnoreCase) >= 0;
+            // Form detection accepts both Indonesian and English labels. A "Campuran" label also
+            // names "Pilihan Ganda", so it is tested first and is never taken as multiple choice.
             bool isMixed = naskah.BentukSoal.IndexOf("Campuran", StringComparison.OrdinalIgnoreCase) >= 0;
+            bool isMultipleChoice = !isMixed && (naskah.BentukSoal.IndexOf("Pilihan Ganda", StringComparison.OrdinalIgnoreCase) >= 0 || naskah.BentukSoal.IndexOf("Multiple Choice", StringComparison.OrdinalIgnoreCase) >= 0);
 
             // Tentukan Bobot Asesmen dari RPS
             int weight = 25;

@@ -139,7 +139,7 @@ namespace RpsObeGenerator
             }
 
             // Detect Difficulty Level
-            if (System.Text.RegularExpressions.Regex.IsMatch(lower, @"\b(sulit|hard|difficult|hots|c4|c5|c6|kompleks|tinggi)\b"))
+            if (System.Text.RegularExpressions.Regex.IsMatch(lower, @"\b(sulit|hard|difficult|hots|c5|c6|kompleks|tinggi)\b"))
             {
                 result.NewLevel = "Sulit (HOTS C4-C6)";
                 changeLogs.Add("🎯 Tingkat Kesulitan: Sulit (HOTS C4-C6)");

@@ -1,0 +1,191 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using RpsObeGenerator;
+using Xunit;
+using static RpsObe.Tests.FormDriver;
+
+namespace RpsObe.Tests
+{
+    /// <summary>
+    /// The main window's jobs, run through its own handlers on a MainForm created behind the
+    /// licence check, as Program.Main creates it once a licence is valid.
+    /// </summary>
+    public class MainFormTests : IDisposable
+    {
+        readonly MainForm _form = new MainForm();
+
+        public MainFormTests() { _form.Show(); }
+
+        public void Dispose() { _form.Dispose(); }
+
+        RpsData Rps { get { return Get<RpsData>(_form, "_rps"); } }
+
+        void ShowTab(string tab)
+        {
+            Get<TabControl>(_form, "tabControlMain").SelectedTab = Get<TabPage>(_form, tab);
+            Application.DoEvents();
+        }
+
+        void Press(string button)
+        {
+            Get<Button>(_form, button).PerformClick();
+            Application.DoEvents();
+        }
+
+        [Fact]
+        public void MainWindowOpensWithEveryTabFilledFromThePreset()
+        {
+            TabControl tabs = Get<TabControl>(_form, "tabControlMain");
+            Assert.Equal(8, tabs.TabPages.Count);
+            Assert.All(tabs.TabPages.Cast<TabPage>(), t => Assert.NotEmpty(t.Controls.Cast<Control>()));
+
+            RpsData rps = Rps;
+            Assert.Equal(rps.NamaMK, Get<TextBox>(_form, "txtNamaMk").Text);
+            Assert.Equal(rps.CpmkList.Count, Get<DataGridView>(_form, "gridCpmk").Rows.Count);
+            Assert.Equal("Minggu 1: " + rps.BahanKajianList[0], Get<ListBox>(_form, "listBahanKajian").Items[0]);
+            Assert.Contains(rps.PustakaUtama[0], Get<TextBox>(_form, "txtPustakaUtama").Text);
+            Assert.Equal(rps.MediaSoftware, Get<TextBox>(_form, "txtMediaSoftware").Text);
+            DataGridView weeks = Get<DataGridView>(_form, "gridMingguan");
+            Assert.Equal(16, weeks.Rows.Count);
+            Assert.Equal(rps.MingguList[15].Daring, weeks.Rows[15].Cells[9].Value);
+            Assert.Equal(rps.TugasList.Count, Get<ComboBox>(_form, "cmbTugasSelector").Items.Count);
+            Assert.Equal(rps.TugasList[0].Judul, Get<TextBox>(_form, "txtTugasJudul").Text);
+            Assert.Equal(rps.TugasList[0].DaftarRujukan, Get<TextBox>(_form, "txtTugasRujukan").Text);
+            Assert.Equal(rps.CpmkList.Count + 3, Get<ComboBox>(_form, "cmbTugasCpmkQuick").Items.Count);
+            Assert.NotEqual(0, Get<DataGridView>(_form, "gridRubrik").Rows.Count);
+            Assert.NotEqual(0, Get<DataGridView>(_form, "gridBobot").Rows.Count);
+
+            // What the form shows is what it saves back.
+            Call(_form, "SaveUiToData");
+            Assert.Equal(16, Rps.MingguList.Count);
+            Assert.Equal(rps.BahanKajianList.Count, Rps.BahanKajianList.Count);
+        }
+
+        [Fact]
+        public void NewCourseEmptiesTheFormAndContohTemplateFillsItAgain()
+        {
+            string univ = Rps.PerguruanTinggi;
+            var shown = Answering(DialogResult.Yes, () => Click(_form, "BtnResetForm_Click"));
+            Assert.Single(shown);
+            Assert.Equal("", Get<TextBox>(_form, "txtNamaMk").Text);
+            Assert.Equal(univ, Get<TextBox>(_form, "txtUniv").Text);
+            Assert.Empty(Get<DataGridView>(_form, "gridMingguan").Rows);
+            Assert.Empty(Get<ListBox>(_form, "listBahanKajian").Items);
+
+            // The Contoh Template menu's item: the preset into the plan, then bound.
+            AiEngine.LoadPreset("Informatika / Pemrograman Web", Rps);
+            Call(_form, "BindDataToUi");
+            Assert.Equal(Rps.NamaMK, Get<TextBox>(_form, "txtNamaMk").Text);
+            Assert.Equal(16, Get<DataGridView>(_form, "gridMingguan").Rows.Count);
+        }
+
+        [Fact]
+        public void OfflineGeneratorClosesItsProgressDialogAndShowsThePlan()
+        {
+            Get<RadioButton>(_form, "rbOfflineAi").Checked = true;
+            Get<NumericUpDown>(_form, "numJumlahTugas").Value = 4;
+            var shown = Answering(DialogResult.OK, () => Click(_form, "BtnRunAi_Click"));
+            Assert.Single(shown);
+            Assert.StartsWith("AI Sukses", shown[0]);
+            Assert.DoesNotContain(Application.OpenForms.Cast<Form>(), f => f is ProgressDialog);
+            Assert.Equal(4, Rps.TugasList.Count);
+            Assert.Equal(4, Get<ComboBox>(_form, "cmbTugasSelector").Items.Count);
+            Assert.Equal(Rps.MingguList[7].MateriPustaka, Get<DataGridView>(_form, "gridMingguan").Rows[7].Cells[6].Value);
+        }
+
+        [Fact]
+        public void BahanKajianTopicsAreAddedAndDeleted()
+        {
+            ShowTab("tabBahanKajian");
+            ListBox list = Get<ListBox>(_form, "listBahanKajian");
+            int count = list.Items.Count;
+            Get<TextBox>(_form, "txtNewBahan").Text = "Topik Tambahan";
+            Press("btnAddBahan");
+            Assert.Equal(string.Format("Minggu {0}: Topik Tambahan", count + 1), list.Items[count]);
+            Call(_form, "SaveUiToData");
+            Assert.Equal("Topik Tambahan", Rps.BahanKajianList[count]);
+
+            string second = (string)list.Items[1];
+            list.SelectedIndex = 0;
+            Press("btnDelBahan");
+            Assert.Equal(count, list.Items.Count);
+            Assert.Equal(second, list.Items[0]);
+        }
+
+        [Fact]
+        public void MingguanRecalculatesHoursAndSyncsCpmk()
+        {
+            ShowTab("tabMingguan");
+            Get<NumericUpDown>(_form, "numSks").Value = 4;
+            Press("btnRecalcHours");
+            Assert.Contains("TM 180; BT 240; BM 240 menit", (string)Get<DataGridView>(_form, "gridMingguan").Rows[0].Cells[7].Value);
+
+            Get<DataGridView>(_form, "gridCpmk").Rows.Add("CPMK 9", "Mampu menyunting naskah", "CPL 03");
+            Press("btnSyncObeAlignment");
+            Assert.Contains("CPMK 9", Get<ComboBox>(_form, "cmbTugasCpmkQuick").Items.Cast<string>());
+            Assert.Equal("CPMK 9", Rps.CpmkList.Last().Kode);
+        }
+
+        [Fact]
+        public void TugasAreAddedEditedSwitchedAndDeleted()
+        {
+            ShowTab("tabTugas");
+            ComboBox selector = Get<ComboBox>(_form, "cmbTugasSelector");
+            TextBox judul = Get<TextBox>(_form, "txtTugasJudul");
+            int count = Rps.TugasList.Count;
+
+            Press("btnAddTugas");
+            Assert.Equal(count + 1, Rps.TugasList.Count);
+            Assert.Equal(count, selector.SelectedIndex);
+            Assert.Equal(Rps.TugasList[count].Judul, judul.Text);
+
+            selector.SelectedIndex = 0;
+            judul.Text = "Esai Reflektif";
+            Get<ComboBox>(_form, "cmbTugasCpmkQuick").SelectedIndex = 2;
+            selector.SelectedIndex = 1;
+            Assert.Equal(Rps.TugasList[1].Judul, judul.Text);
+            selector.SelectedIndex = 0;
+            Assert.Equal("Esai Reflektif", judul.Text);
+            Assert.Equal(Rps.CpmkList[1].Kode, Get<TextBox>(_form, "txtTugasCpmk").Text);
+            Assert.Equal("Esai Reflektif", Rps.TugasList[0].Judul);
+
+            string third = Rps.TugasList[2].Judul;
+            selector.SelectedIndex = 1;
+            Press("btnDelTugas");
+            Assert.Equal(count, Rps.TugasList.Count);
+            Assert.Equal(third, Rps.TugasList[1].Judul);
+            Assert.Equal(2, Rps.TugasList[1].Nomor);
+            Assert.Equal(count, selector.Items.Count);
+        }
+
+        [Fact]
+        public void ExamGeneratorShowsThePaperInTheSoalTab()
+        {
+            Get<ComboBox>(_form, "cmbJenisAsesmenSoal").SelectedIndex = 0;
+            var shown = Answering(DialogResult.OK, () => Click(_form, "BtnGenerateSoalAi_Click"));
+            Assert.Single(shown);
+            Assert.StartsWith("Sukses", shown[0]);
+            NaskahSoalData naskah = Get<NaskahSoalData>(_form, "_currentNaskah");
+            Assert.NotEmpty(naskah.SoalList);
+            Assert.Equal(naskah.SoalList.Count, Get<DataGridView>(_form, "gridSoalCpmk").Rows.Count);
+            Assert.Contains(naskah.SoalList[0].ButirPertanyaan[0].Substring(3, 40), Get<TextBox>(_form, "txtSoalPreview").Text);
+        }
+
+        [Fact]
+        public void WordTabWritesTheMarkerAndOpenInWordEndsInTheCodesMessage()
+        {
+            ShowTab("tabWord");
+            var shown = Answering(DialogResult.OK, () => Press("btnInstallAddin"));
+            Assert.StartsWith("Integrasi Word Berhasil", shown.Single());
+            string marker = Path.Combine(WordIntegration.GetWordStartupFolder(), "RPS_OBE_Integration.txt");
+            Assert.Contains(Application.ExecutablePath, File.ReadAllText(marker));
+
+            // Without Word or a desktop opener, the generated document is reported as not opened.
+            shown = Answering(DialogResult.OK, () => Click(_form, "BtnOpenWord_Click"));
+            Assert.StartsWith("Error: Gagal membuka dokumen di Word", shown.Single());
+            Assert.True(File.Exists(Get<string>(_form, "_lastGeneratedFile")));
+        }
+    }
+}
