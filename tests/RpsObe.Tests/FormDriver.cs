@@ -33,12 +33,14 @@ namespace RpsObe.Tests
 
         /// <summary>
         /// Runs action with the WinForms synchronization context (a BackgroundWorker reports back
-        /// through it) while a timer answers each message box with answer. Returns the caption and
-        /// text of each box shown.
+        /// through it) while a timer answers each message box with answer, types file into a file
+        /// dialog and accepts it, and hands any other modal form to other once. Returns the
+        /// caption and text of each message box shown.
         /// </summary>
-        public static List<string> Answering(DialogResult answer, Action action)
+        public static List<string> Answering(DialogResult answer, Action action, string file = null, Action<Form> other = null)
         {
             var shown = new List<string>();
+            var handled = new HashSet<Form>();
             SynchronizationContext previous = SynchronizationContext.Current;
             SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
             var timer = new System.Windows.Forms.Timer { Interval = 100 };
@@ -46,9 +48,19 @@ namespace RpsObe.Tests
             {
                 foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
                 {
-                    if (f.GetType().Name != "MessageBoxForm" || !f.Visible) continue;
-                    shown.Add(f.Text + ": " + Get<string>(f, "msgbox_text"));
-                    f.DialogResult = answer;
+                    if (!f.Visible || !f.Modal || handled.Contains(f)) continue;
+                    handled.Add(f);
+                    if (f.GetType().Name == "MessageBoxForm")
+                    {
+                        shown.Add(f.Text + ": " + Get<string>(f, "msgbox_text"));
+                        f.DialogResult = answer;
+                    }
+                    else if (f.GetType().Name == "DialogForm")
+                    {
+                        Controls(f).OfType<ComboBox>().First(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown).Text = file;
+                        Controls(f).OfType<Button>().First(b => b.Text == "Save" || b.Text == "Open").PerformClick();
+                    }
+                    else if (other != null) other(f);
                 }
             };
             timer.Start();
@@ -59,6 +71,15 @@ namespace RpsObe.Tests
                 SynchronizationContext.SetSynchronizationContext(previous);
             }
             return shown;
+        }
+
+        public static IEnumerable<Control> Controls(Control parent)
+        {
+            foreach (Control c in parent.Controls)
+            {
+                yield return c;
+                foreach (Control inner in Controls(c)) yield return inner;
+            }
         }
     }
 }

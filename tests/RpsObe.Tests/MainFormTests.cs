@@ -187,5 +187,99 @@ namespace RpsObe.Tests
             Assert.StartsWith("Error: Gagal membuka dokumen di Word", shown.Single());
             Assert.True(File.Exists(Get<string>(_form, "_lastGeneratedFile")));
         }
+    
+        static string Temp(string ext)
+        {
+            return Path.Combine(Path.GetTempPath(), "rps_mainform_" + Guid.NewGuid().ToString("N") + ext);
+        }
+
+        // The picker the import shows for a file with several courses: take the second one.
+        static void PickSecond(Form picker)
+        {
+            Controls(picker).OfType<ComboBox>().Single().SelectedIndex = 1;
+            picker.AcceptButton.PerformClick();
+        }
+
+        [Fact]
+        public void SaveDocxStaysBehindTheLicence()
+        {
+            string path = Temp(".docx");
+            bool licenceShown = false;
+            var shown = Answering(DialogResult.OK, () => Click(_form, "BtnSaveDocx_Click"), path,
+                f => { licenceShown = f is LicenseDialog; f.Close(); });
+            Assert.StartsWith("Aktivasi Lisensi Diperlukan", shown.Single());
+            Assert.True(licenceShown);
+            Assert.False(File.Exists(path));
+        }
+
+        [Fact]
+        public void ExcelTemplateDownloadsAndImportsBack()
+        {
+            string xlsx = Temp(".xlsx");
+            var shown = Answering(DialogResult.No, () => Call(_form, "DoDownloadExcelTemplate"), xlsx);
+            Assert.StartsWith("Unduh Template Sukses", shown.Single());
+
+            CurriculumPackage template = ExcelHelper.LoadFile(xlsx);
+            shown = Answering(DialogResult.OK, () => Call(_form, "DoImportExcelFile"), xlsx);
+            Assert.StartsWith("Import Sukses", shown.Single());
+            Assert.Equal(template.DaftarMK[0].NamaMK, Get<TextBox>(_form, "txtNamaMk").Text);
+            Assert.Equal(template.DaftarCpl[0].Kode, Get<DataGridView>(_form, "gridCpl").Rows[0].Cells[0].Value);
+            Assert.Equal(template.DaftarCpmk[0].Deskripsi, Get<DataGridView>(_form, "gridCpmk").Rows[0].Cells[1].Value);
+        }
+
+        [Fact]
+        public void CsvImportPicksACourseAndAFileWithoutCoursesIsRefused()
+        {
+            string csv = Temp(".csv");
+            File.WriteAllText(csv,
+                "Kode MK,Nama MK,Bobot SKS,Semester\r\nIF201,Basis Data,3,4\r\nIF202,Jaringan Komputer,2,5\r\n\r\n" +
+                "Kode CPL,Deskripsi CPL\r\nCPL 02,Menguasai konsep data\r\n\r\n" +
+                "Kode MK,Kode CPMK,Deskripsi CPMK,CPL Terkait\r\nIF201,CPMK 1,Merancang skema,CPL 02\r\nIF202,CPMK 1,Mengonfigurasi jaringan,CPL 02\r\n");
+            var shown = Answering(DialogResult.OK, () => Call(_form, "DoImportExcelFile"), csv, PickSecond);
+            Assert.StartsWith("Import Sukses", shown.Single());
+            Assert.Equal("Jaringan Komputer", Get<TextBox>(_form, "txtNamaMk").Text);
+            Assert.Equal(2, (int)Get<NumericUpDown>(_form, "numSks").Value);
+            Assert.Equal("Mengonfigurasi jaringan", Get<DataGridView>(_form, "gridCpmk").Rows.Cast<DataGridViewRow>().Single().Cells[1].Value);
+
+            string empty = Temp(".csv");
+            File.WriteAllText(empty, "Nama,Alamat\r\nBudi,Jakarta\r\n");
+            shown = Answering(DialogResult.OK, () => Call(_form, "DoImportExcelFile"), empty);
+            Assert.StartsWith("Data Kosong", shown.Single());
+            Assert.Equal("Jaringan Komputer", Get<TextBox>(_form, "txtNamaMk").Text);
+        }
+
+        [Fact]
+        public void CpmkArePastedFromTheClipboardAndImportedFromAFile()
+        {
+            Clipboard.SetText("CPMK 7\tMampu menyusun laporan\tCPL 01\r\nCPMK 8\tMampu mempresentasikan hasil\tCPL 02\r\n");
+            var shown = Answering(DialogResult.Yes, () => Call(_form, "DoPasteCpmkFromClipboard"));
+            Assert.Equal(2, shown.Count);
+            Assert.StartsWith("Tempel Sukses", shown[1]);
+            Assert.Equal(new[] { "CPMK 7", "CPMK 8" }, Rps.CpmkList.Select(c => c.Kode));
+
+            Clipboard.SetText("sekadar catatan tanpa kolom");
+            shown = Answering(DialogResult.OK, () => Call(_form, "DoPasteCpmkFromClipboard"));
+            Assert.StartsWith("Format Tidak Dikenal", shown.Single());
+
+            string csv = Temp(".csv");
+            File.WriteAllText(csv, "Kode CPMK,Deskripsi CPMK,CPL Terkait\r\nCPMK 1,Mampu menganalisis data,CPL 03\r\n");
+            Answering(DialogResult.Yes, () => Call(_form, "DoImportCpmkFile"), csv);
+            Assert.Contains(Rps.CpmkList, c => c.Deskripsi == "Mampu menganalisis data");
+        }
+
+        [Fact]
+        public void GradingSheetAndExamPaperAreExported()
+        {
+            string xlsx = Temp(".xlsx");
+            Answering(DialogResult.No, () => Click(_form, "BtnExportGradingSheet_Click"), xlsx);
+            using (var zip = System.IO.Compression.ZipFile.OpenRead(xlsx))
+                Assert.Contains("Penilaian_Mahasiswa", new StreamReader(zip.GetEntry("xl/workbook.xml").Open()).ReadToEnd());
+
+            string docx = Temp(".docx");
+            Answering(DialogResult.No, () => Click(_form, "BtnExportSoalDocx_Click"), docx);
+            NaskahSoalData naskah = Get<NaskahSoalData>(_form, "_currentNaskah");
+            using (var zip = System.IO.Compression.ZipFile.OpenRead(docx))
+                Assert.Contains(naskah.NamaMK, new StreamReader(zip.GetEntry("word/document.xml").Open()).ReadToEnd());
+        }
     }
 }

@@ -18,17 +18,8 @@ namespace RpsObe.Tests
         {
             MethodInfo main = typeof(MainForm).Assembly.GetType("RpsObeGenerator.Program").GetMethod("Main", BindingFlags.Static | BindingFlags.NonPublic);
             bool dialogShown = false;
-            var shown = Answering(DialogResult.OK, () =>
-            {
-                var closer = new Timer { Interval = 200 };
-                closer.Tick += delegate
-                {
-                    foreach (Form f in Application.OpenForms)
-                        if (f is LicenseDialog) { dialogShown = true; f.Close(); break; }
-                };
-                closer.Start();
-                try { main.Invoke(null, null); } finally { closer.Dispose(); }
-            });
+            var shown = Answering(DialogResult.OK, () => main.Invoke(null, null), null,
+                f => { dialogShown = f is LicenseDialog; f.Close(); });
             Assert.True(dialogShown);
             Assert.StartsWith("Akses Terkunci", Assert.Single(shown));
             Assert.DoesNotContain(Application.OpenForms.Cast<Form>(), f => f is MainForm);
