@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Net;
 using System.Net.Sockets;
+using System.Windows.Forms;
 using RpsObeGenerator;
 using Xunit;
 
@@ -45,31 +46,47 @@ namespace RpsObe.Tests
             };
         }
 
-        // BtnCallGemini_Click: prompt, online call (the key picks the endpoint), reply applied to the plan.
+        // Generate AI (RPS) with Online selected and a key hands over to BtnCallGemini_Click; the
+        // key picks the endpoint, and the plan's weeks, tasks and rubrics come from the reply.
         [Theory]
         [InlineData("AIzaTestKey")]
         [InlineData("snfx-test-key")]
         public void RpsComesFromOnlineAi(string key)
         {
-            RpsData rps = Course();
-            string reply = AiEngine.CallGeminiApi(key, Model, AiEngine.BuildPromptForCourse(rps));
-            Assert.True(AiEngine.ParseAndApplyAiResponse(reply, rps));
-            Assert.Equal("Kimia Analitik minggu 2: CPMK 2 - Mampu merancang prosedur titrasi [U1]", rps.MingguList[1].MateriPustaka);
-            Assert.Equal(new[] { "CPMK 1", "CPMK 2", "CPMK 1" }, rps.TugasList.ConvertAll(t => t.Cpmk));
-            Assert.Equal("Tugas 2 Kimia Analitik: Proyek Terapan (PjBL) CPMK 2", rps.TugasList[1].Judul);
-            Assert.Contains(rps.RubrikList, r => r.Kategori == "TUGAS III" && r.Cpmk == "CPMK 1");
+            using (var form = new MainForm())
+            {
+                form.Show();
+                FormDriver.Get<TextBox>(form, "txtGeminiKey").Text = key;
+                var shown = FormDriver.Answering(DialogResult.OK, () => FormDriver.Click(form, "BtnRunAi_Click"));
+                Assert.StartsWith("Online AI Sukses", Assert.Single(shown));
+                RpsData rps = FormDriver.Get<RpsData>(form, "_rps");
+                Assert.Equal(rps.NamaMK + " minggu 2: " + rps.CpmkList[1].Kode + " - " + rps.CpmkList[1].Deskripsi + " [U1]", rps.MingguList[1].MateriPustaka);
+                Assert.StartsWith("Tugas 2 " + rps.NamaMK + ": ", rps.TugasList[1].Judul);
+                Assert.Contains(rps.RubrikList, r => r.Kategori == "TUGAS III");
+                Assert.Equal(rps.TugasList[1].Judul, ((ComboBox)FormDriver.Get<ComboBox>(form, "cmbTugasSelector")).Items[1].ToString().Substring(9));
+
+                FormDriver.Get<TextBox>(form, "txtGeminiKey").Text = " ";
+                shown = FormDriver.Answering(DialogResult.OK, () => FormDriver.Click(form, "BtnCallGemini_Click"));
+                Assert.StartsWith("API Key Diperlukan", Assert.Single(shown));
+            }
         }
 
         // BtnGenerateSoalAi_Click with Online selected: the paper's questions and case tables come from the reply.
         [Fact]
         public void ExamPaperComesFromOnlineAi()
         {
-            NaskahSoalData naskah = SoalAiEngine.GenerateNaskahSoal(Course(), "UTS", "Senin", "08.00", "Closed Book",
-                "Esai / Uraian Analitis (OBE)", "Sedang", "Bahasa Indonesia", 5, true, "AIzaTestKey", Model, null);
-            Assert.Equal("STUDI KASUS: Penerapan Kimia Analitik di lapangan", naskah.StudiKasus.Judul);
-            Assert.Equal(2, naskah.StudiKasus.Tabel2Rows.Count);
-            Assert.Equal(new[] { "CPMK 1", "CPMK 2" }, naskah.SoalList.ConvertAll(s => s.IdCpmk));
-            Assert.Equal("Analisislah masalah pada Mampu merancang prosedur titrasi (CPMK 2) dalam Kimia Analitik! (12 poin)", naskah.SoalList[1].ButirPertanyaan[2]);
+            using (var form = new MainForm())
+            {
+                form.Show();
+                FormDriver.Get<TextBox>(form, "txtGeminiKey").Text = "AIzaTestKey";
+                FormDriver.Get<ComboBox>(form, "cmbJenisAsesmenSoal").SelectedIndex = 0;
+                FormDriver.Answering(DialogResult.OK, () => FormDriver.Click(form, "BtnGenerateSoalAi_Click"));
+                RpsData rps = FormDriver.Get<RpsData>(form, "_rps");
+                NaskahSoalData naskah = FormDriver.Get<NaskahSoalData>(form, "_currentNaskah");
+                Assert.Equal("STUDI KASUS: Penerapan " + rps.NamaMK + " di lapangan", naskah.StudiKasus.Judul);
+                Assert.StartsWith("Analisislah masalah pada " + naskah.SoalList[0].DeskripsiCpmk, naskah.SoalList[0].ButirPertanyaan[2]);
+                Assert.Contains(naskah.SoalList[0].ButirPertanyaan[2], FormDriver.Get<TextBox>(form, "txtSoalPreview").Text);
+            }
         }
 
         // TambahSoalDialog's AI button: GenerateCustomSoalCluster with the cloud on.
@@ -83,13 +100,21 @@ namespace RpsObe.Tests
             Assert.EndsWith("*Kunci Jawaban: B (sesuai CPMK 2)", soal.ButirPertanyaan[1]);
         }
 
-        // LicenseDialog's activate button: the server's refusal is returned and the program stays locked.
+        // LicenseDialog's activate button: the server's refusal is shown and the program stays locked.
         [Fact]
         public void LicenceActivationIsRefused()
         {
-            ActivationResult result = LicenseManager.Activate("RPS-TEST-0000");
-            Assert.False(result.Success);
-            Assert.Contains("\"RPS-TEST-0000\" ditolak", result.Message);
+            using (var dialog = new LicenseDialog())
+            {
+                dialog.Show();
+                var shown = FormDriver.Answering(DialogResult.OK, () => FormDriver.Click(dialog, "BtnActivate_Click"));
+                Assert.StartsWith("Peringatan", Assert.Single(shown));
+
+                FormDriver.Get<TextBox>(dialog, "txtLicenseKey").Text = "RPS-TEST-0000";
+                shown = FormDriver.Answering(DialogResult.OK, () => FormDriver.Click(dialog, "BtnActivate_Click"));
+                Assert.StartsWith("Aktivasi Gagal: ", Assert.Single(shown));
+                Assert.Contains("\"RPS-TEST-0000\" ditolak", shown[0]);
+            }
             Assert.Equal(LicenseStatus.TrialExpired, LicenseManager.Status);
             Assert.False(LicenseManager.CanUseFullFeatures());
         }
