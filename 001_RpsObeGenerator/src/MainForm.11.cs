@@ -54,11 +54,10 @@ namespace RpsObeGenerator
         private void BuildTabBahanKajian()
         {
             tabBahanKajian.Padding = new Padding(12);
-            var layout = new TableLayoutPanel { Dock = DockStyle.Fill, ColumnCount = 2, RowCount = 2 };
-            layout.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 50)); layout.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 50));
-            layout.RowStyles.Add(new RowStyle(SizeType.Percent, 50)); layout.RowStyles.Add(new RowStyle(SizeType.Percent, 50));
+            var split = new SplitContainer { Dock = DockStyle.Fill, Panel1MinSize = 20, Panel2MinSize = 20 };
+            split.Resize += (s, e) => SafeSetSplitterDistance(split, 0.45);
 
-            var left = new Panel { Dock = DockStyle.Fill, Padding = new Padding(0, 0, 6, 6) };
+            var left = new Panel { Dock = DockStyle.Fill, Padding = new Padding(0, 0, 6, 0) };
             listBahanKajian = new ListBox { Dock = DockStyle.Fill, Font = new Font("Segoe UI", 9f), HorizontalScrollbar = true };
             var addRow = new FlowLayoutPanel { Dock = DockStyle.Bottom, Height = 36 };
             txtNewBahan = new TextBox { Width = 300, Font = new Font("Segoe UI", 9f) };
@@ -71,18 +70,18 @@ namespace RpsObeGenerator
             left.Controls.Add(listBahanKajian);
             left.Controls.Add(new Label { Text = "Bahan Kajian / Topik per Minggu:", Dock = DockStyle.Top, Height = 22, Font = new Font("Segoe UI", 9f, FontStyle.Bold) });
             left.Controls.Add(addRow);
+            split.Panel1.Controls.Add(left);
 
-            layout.Controls.Add(left, 0, 0); layout.SetRowSpan(left, 2);
-            layout.Controls.Add(CaptionedBox("Pustaka Utama (satu per baris):", out txtPustakaUtama), 1, 0);
-            layout.Controls.Add(CaptionedBox("Pustaka Pendukung (satu per baris):", out txtPustakaPendukung), 1, 1);
+            var right = new TableLayoutPanel { Dock = DockStyle.Fill, ColumnCount = 1, RowCount = 4 };
+            right.RowStyles.Add(new RowStyle(SizeType.Percent, 32)); right.RowStyles.Add(new RowStyle(SizeType.Percent, 32));
+            right.RowStyles.Add(new RowStyle(SizeType.Percent, 18)); right.RowStyles.Add(new RowStyle(SizeType.Percent, 18));
+            right.Controls.Add(CaptionedBox("Pustaka Utama (satu per baris):", out txtPustakaUtama), 0, 0);
+            right.Controls.Add(CaptionedBox("Pustaka Pendukung (satu per baris):", out txtPustakaPendukung), 0, 1);
+            right.Controls.Add(CaptionedBox("Media Pembelajaran - Perangkat Lunak:", out txtMediaSoftware), 0, 2);
+            right.Controls.Add(CaptionedBox("Media Pembelajaran - Perangkat Keras:", out txtMediaHardware), 0, 3);
+            split.Panel2.Controls.Add(right);
 
-            var media = new TableLayoutPanel { Dock = DockStyle.Bottom, Height = 100, ColumnCount = 2, RowCount = 1 };
-            media.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 50)); media.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 50));
-            media.Controls.Add(CaptionedBox("Media Pembelajaran - Perangkat Lunak:", out txtMediaSoftware), 0, 0);
-            media.Controls.Add(CaptionedBox("Media Pembelajaran - Perangkat Keras:", out txtMediaHardware), 1, 0);
-
-            tabBahanKajian.Controls.Add(layout);
-            tabBahanKajian.Controls.Add(media);
+            tabBahanKajian.Controls.Add(split);
         }
 
         // 4. TAB 3: Rencana 16 Minggu
