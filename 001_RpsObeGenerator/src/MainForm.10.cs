@@ -196,6 +196,7 @@ namespace RpsObeGenerator
         public void EndProgress()
         {
             this.DialogResult = DialogResult.OK;
+            this.Hide();
         }
 
         /// <summary>

@@ -148,7 +148,8 @@ namespace RpsObeGenerator
             };
             top.Controls.AddRange(new Control[] { lbl, cmbTugasSelector, btnAddTugas, btnDelTugas });
 
-            var fields = new Panel { Dock = DockStyle.Top, Height = 130, AutoScroll = true };
+            // Built wide, so the right-anchored rows keep a small right margin once docked.
+            var fields = new Panel { Dock = DockStyle.Top, Size = new Size(1000, 130) };
             int ty = 4;
             txtTugasJudul = AddResponsiveField(fields, "Judul Tugas:", ref ty);
             txtTugasCpmk = AddResponsiveField(fields, "Sub-CPMK / CPMK:", ref ty);

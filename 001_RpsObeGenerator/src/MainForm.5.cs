@@ -234,6 +234,8 @@ namespace RpsObeGenerator
             // Split Container allows dynamically resizing & maximizing panels
             SplitContainer splitSoal = new SplitContainer();
             splitSoal.Dock = DockStyle.Fill;
+            // The panels are stacked, as the resize handler below sizes them by height.
+            splitSoal.Orientation = Orientation.Horizontal;
             splitSoal.Panel1MinSize = 20;
             splitSoal.Panel2MinSize = 20;
             // This restores a panel that has been squeezed below 10 px once the container is tall
@@ -246,9 +248,10 @@ namespace RpsObeGenerator
                 // are left alone.
                 if (h > 100)
                 {
-                    // A SplitterPanel's height cannot be set; the splitter distance sizes both.
+                    // A SplitterPanel's height cannot be set; the splitter distance, which is Panel1's
+                    // height, sizes both.
                     if (splitSoal.Panel1.Height < 10) splitSoal.SplitterDistance = Math.Max(20, (int)(h * 0.40));
-                    if (splitSoal.Panel2.Height < 10) splitSoal.SplitterDistance = h - splitSoal.SplitterWidth - Math.Max(20, h - splitSoal.Panel1.Height - splitSoal.SplitterWidth);
+                    if (splitSoal.Panel2.Height < 10) splitSoal.SplitterDistance = h - splitSoal.SplitterWidth - Math.Max(20, h - splitSoal.SplitterDistance - splitSoal.SplitterWidth);
                 }
             };
 
