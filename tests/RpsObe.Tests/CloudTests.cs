@@ -71,6 +71,28 @@ namespace RpsObe.Tests
             }
         }
 
+        // A failed call on the worker thread comes out of the progress dialog as the handler's
+        // own error message, and the plan keeps its weeks.
+        [Fact]
+        public void FailedOnlineCallEndsInTheHandlersMessage()
+        {
+            string address = Environment.GetEnvironmentVariable("RPS_OBE_GEMINI_URL");
+            Environment.SetEnvironmentVariable("RPS_OBE_GEMINI_URL", "http://127.0.0.1:1");
+            try
+            {
+                using (var form = new MainForm())
+                {
+                    form.Show();
+                    FormDriver.Get<TextBox>(form, "txtGeminiKey").Text = "AIzaTestKey";
+                    string week = FormDriver.Get<RpsData>(form, "_rps").MingguList[1].MateriPustaka;
+                    var shown = FormDriver.Answering(DialogResult.OK, () => FormDriver.Click(form, "BtnRunAi_Click"));
+                    Assert.StartsWith("Online AI Error: Gagal memanggil Online AI API", Assert.Single(shown));
+                    Assert.Equal(week, FormDriver.Get<RpsData>(form, "_rps").MingguList[1].MateriPustaka);
+                }
+            }
+            finally { Environment.SetEnvironmentVariable("RPS_OBE_GEMINI_URL", address); }
+        }
+
         // BtnGenerateSoalAi_Click with Online selected: the paper's questions and case tables come from the reply.
         [Fact]
         public void ExamPaperComesFromOnlineAi()
