@@ -18,22 +18,11 @@ namespace RpsObeGenerator
             // 1. Ensure CPL & CPMK exists
             EnsureCplCpmk(rps);
 
-            // 2. Jam Kualifikasi
+            // 2. Jam Kualifikasi (counted in GenerateMingguList(rps))
             int sks = rps.BobotSKS > 0 ? rps.BobotSKS : 2;
-            // One SKS is counted as 45 minutes of face-to-face time (TM) plus 60 minutes each of
-            // structured (BT) and independent (BM) work. For example, 3 SKS gives TM 135, BT 180
-            // and BM 180 minutes. A weight of zero or less falls back to 2 SKS, which gives
-            // 90/120/120.
-            int tm = sks * 45;
-            int bt = sks * 60;
-            int bm = sks * 60;
 
             string mkName = string.IsNullOrWhiteSpace(rps.NamaMK) ? "Creative Writing" : rps.NamaMK;
-            // This keyword test picks the fixed creative-writing content for topics, tasks and
-            // rubrics. Any course name containing "writing" qualifies, not only "creative
-            // writing". EnsureCplCpmk runs its own, slightly different keyword test, so the two
-            // decisions are made separately.
-            bool isCw = mkName.ToLower().Contains("creative writing") || mkName.ToLower().Contains("sastra") || mkName.ToLower().Contains("writing") || mkName.ToLower().Contains("penulisan kreatif");
+            bool isCw = IsCreativeWritingCourse(mkName);
 
             if (isCw)
             {
@@ -103,7 +92,7 @@ namespace RpsObeGenerator
             rps.BobotPenilaianList = GenerateBobotPenilaian(rps.CpmkList, targetTugas, sertakanKuis);
 
             // 5. 16 Minggu Schedule
-            rps.MingguList = GenerateMingguList(mkName, tm, bt, bm, rps.CpmkList, rps.BahanKajianList, targetTugas, sertakanKuis, rps.BahasaSilabus, isCw, rps.ModelUts, rps.ModelUas);
+            rps.MingguList = GenerateMingguList(rps);
 
             // 6. Tugas List
             if (isCw)
@@ -621,6 +610,36 @@ namespace RpsObeGenerator
                 int val = baseB + (i <= rem ? 1 : 0);
                 item.SetCpmkVal(i, val);
             }
+        }
+
+        /// <summary>
+        /// This keyword test picks the fixed creative-writing content for topics, tasks and
+        /// rubrics. Any course name containing "writing" qualifies, not only "creative writing".
+        /// EnsureCplCpmk runs its own, slightly different keyword test, so the two decisions are
+        /// made separately.
+        /// </summary>
+        private static bool IsCreativeWritingCourse(string mkName)
+        {
+            return mkName.ToLower().Contains("creative writing") || mkName.ToLower().Contains("sastra") || mkName.ToLower().Contains("writing") || mkName.ToLower().Contains("penulisan kreatif");
+        }
+
+        /// <summary>
+        /// The 16 weeks for the plan's SKS, CPMK, topics, tasks and exam models, as GenerateAll
+        /// builds them.
+        /// </summary>
+        public static List<MingguItem> GenerateMingguList(RpsData rps)
+        {
+            int sks = rps.BobotSKS > 0 ? rps.BobotSKS : 2;
+            // One SKS is counted as 45 minutes of face-to-face time (TM) plus 60 minutes each of
+            // structured (BT) and independent (BM) work. For example, 3 SKS gives TM 135, BT 180
+            // and BM 180 minutes. A weight of zero or less falls back to 2 SKS, which gives
+            // 90/120/120.
+            int tm = sks * 45;
+            int bt = sks * 60;
+            int bm = sks * 60;
+            string mkName = string.IsNullOrWhiteSpace(rps.NamaMK) ? "Creative Writing" : rps.NamaMK;
+            int targetTugas = rps.TargetJumlahTugas > 0 ? rps.TargetJumlahTugas : 3;
+            return GenerateMingguList(mkName, tm, bt, bm, rps.CpmkList, rps.BahanKajianList, targetTugas, rps.SertakanKuis, rps.BahasaSilabus, IsCreativeWritingCourse(mkName), rps.ModelUts, rps.ModelUas);
         }
 
         /// <summary>

@@ -91,16 +91,9 @@ namespace RpsObeGenerator
             Panel top = new Panel { Dock = DockStyle.Top, Height = 45 };
             Label lbl = new Label { Text = "Rencana Pembelajaran 16 Minggu (Selaras CPMK):", Location = new Point(0, 10), AutoSize = true, Font = new Font("Segoe UI", 10, FontStyle.Bold) };
             btnRecalcHours = new Button { Text = "⏱ Hitung Ulang Jam (SKS)", Location = new Point(400, 6), Size = new Size(200, 30), BackColor = Color.FromArgb(240, 253, 250), ForeColor = Color.FromArgb(13, 148, 136), FlatStyle = FlatStyle.Flat, Font = new Font("Segoe UI", 8.5f, FontStyle.Bold), Cursor = Cursors.Hand };
-            // The weeks are generated again for the current SKS, CPMK and topics, with the same
-            // minutes per SKS as AiEngine.GenerateAll.
-            btnRecalcHours.Click += (s, e) => {
-                SaveUiToData();
-                int sks = _rps.BobotSKS > 0 ? _rps.BobotSKS : 2;
-                string mk = (_rps.NamaMK ?? "").ToLower();
-                bool isCw = mk.Contains("creative writing") || mk.Contains("sastra") || mk.Contains("writing") || mk.Contains("penulisan kreatif");
-                _rps.MingguList = AiEngine.GenerateMingguList(_rps.NamaMK, sks * 45, sks * 60, sks * 60, _rps.CpmkList, _rps.BahanKajianList, _rps.TargetJumlahTugas, _rps.SertakanKuis, _rps.BahasaSilabus, isCw, _rps.ModelUts, _rps.ModelUas);
-                BindDataToUi();
-            };
+            // The weeks are generated again for the current SKS, CPMK and topics, as
+            // AiEngine.GenerateAll builds them.
+            btnRecalcHours.Click += (s, e) => { SaveUiToData(); _rps.MingguList = AiEngine.GenerateMingguList(_rps); BindDataToUi(); };
             btnSyncObeAlignment = new Button { Text = "🔗 Sinkronkan CPMK (OBE)", Location = new Point(610, 6), Size = new Size(200, 30), BackColor = Color.FromArgb(238, 242, 255), ForeColor = Color.FromArgb(79, 70, 229), FlatStyle = FlatStyle.Flat, Font = new Font("Segoe UI", 8.5f, FontStyle.Bold), Cursor = Cursors.Hand };
             btnSyncObeAlignment.Click += (s, e) => SyncCpmkToAllTabs();
             top.Controls.AddRange(new Control[] { lbl, btnRecalcHours, btnSyncObeAlignment });
