@@ -366,6 +366,11 @@ namespace RpsObeGenerator
                 cmbJenisAsesmenSoal.SelectedIndex = targetIdx;
             }
             
+            // The fill runs again, before the requested format is selected, because selecting an
+            // unchanged type above does not itself refill the dependent fields, and the fill sets
+            // the format from the plan, which would otherwise overwrite the requested one.
+            AutoFillBobotFromRps();
+
             if (cmbBentukSoal != null && !string.IsNullOrEmpty(bentukSoal))
             {
                 for (int i = 0; i < cmbBentukSoal.Items.Count; i++)
@@ -378,9 +383,6 @@ namespace RpsObeGenerator
                 }
             }
 
-            // The fill runs again because selecting a new type above does not itself refill the
-            // dependent fields here.
-            AutoFillBobotFromRps();
             BtnGenerateSoalAi_Click(this, EventArgs.Empty);
         }
 
@@ -515,6 +517,22 @@ namespace RpsObeGenerator
         public void DoApplyChatCommandResult(SoalChatCommandResult result)
         {
             if (result == null) return;
+            // The type is applied first: selecting it refills format, count and weight from the
+            // plan, which would otherwise overwrite the settings applied below.
+            if (!string.IsNullOrEmpty(result.NewJenisAsesmen) && cmbJenisAsesmenSoal != null)
+            {
+                for (int i = 0; i < cmbJenisAsesmenSoal.Items.Count; i++)
+                {
+                    // Unlike the other settings, the type matches only one way: the item label
+                    // must contain the returned text.
+                    if (cmbJenisAsesmenSoal.Items[i].ToString().IndexOf(result.NewJenisAsesmen, StringComparison.OrdinalIgnoreCase) >= 0)
+                    {
+                        cmbJenisAsesmenSoal.SelectedIndex = i;
+                        break;
+                    }
+                }
+            }
+
             if (!string.IsNullOrEmpty(result.NewBahasa) && cmbBahasaSoal != null)
             {
                 for (int i = 0; i < cmbBahasaSoal.Items.Count; i++)
@@ -561,20 +579,6 @@ namespace RpsObeGenerator
                 // Clamped to 1..100. For example, 0 becomes 1 and 250 becomes 100.
                 int val = Math.Max(1, Math.Min(100, result.NewJumlahSoal.Value));
                 numJumlahSoal.Value = val;
-            }
-
-            if (!string.IsNullOrEmpty(result.NewJenisAsesmen) && cmbJenisAsesmenSoal != null)
-            {
-                for (int i = 0; i < cmbJenisAsesmenSoal.Items.Count; i++)
-                {
-                    // Unlike the other settings, the type matches only one way: the item label
-                    // must contain the returned text.
-                    if (cmbJenisAsesmenSoal.Items[i].ToString().IndexOf(result.NewJenisAsesmen, StringComparison.OrdinalIgnoreCase) >= 0)
-                    {
-                        cmbJenisAsesmenSoal.SelectedIndex = i;
-                        break;
-                    }
-                }
             }
 
             // Generation runs after all settings are applied, because it reads its inputs from the
