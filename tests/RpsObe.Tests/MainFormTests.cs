@@ -173,6 +173,33 @@ namespace RpsObe.Tests
             Assert.Contains(naskah.SoalList[0].ButirPertanyaan[0].Substring(3, 40), Get<TextBox>(_form, "txtSoalPreview").Text);
         }
 
+        // The toolbar's exam menu items: the form they name outlasts the plan's fill for the type.
+        [Fact]
+        public void ExamMenuItemsKeepTheFormTheyName()
+        {
+            Answering(DialogResult.OK, () => _form.QuickGenerateSoal("UTS", "Campuran (Pilihan Ganda + Esai)"));
+            NaskahSoalData naskah = Get<NaskahSoalData>(_form, "_currentNaskah");
+            Assert.Contains("UTS", naskah.JenisAsesmen);
+            Assert.StartsWith("BAGIAN I - PILIHAN GANDA", naskah.SoalList[0].NarasiPengantar);
+            Assert.Contains(naskah.SoalList, s => s.NarasiPengantar.StartsWith("BAGIAN II - ESAI"));
+
+            Answering(DialogResult.OK, () => _form.QuickGenerateSoal("UAS", "Pilihan Ganda (Multiple Choice)"));
+            naskah = Get<NaskahSoalData>(_form, "_currentNaskah");
+            Assert.Contains("UAS", naskah.JenisAsesmen);
+            Assert.Equal("Pilihan Ganda (Multiple Choice)", naskah.BentukSoal);
+        }
+
+        // The quick chat box: the type it names is applied before the form and the count.
+        [Fact]
+        public void QuickChatAppliesTypeFormAndCount()
+        {
+            Answering(DialogResult.OK, () => Call(_form, "ExecuteQuickChat", "Ganti ke UAS bentuk pilihan ganda 12 soal"));
+            NaskahSoalData naskah = Get<NaskahSoalData>(_form, "_currentNaskah");
+            Assert.Contains("UAS", naskah.JenisAsesmen);
+            Assert.Equal("Pilihan Ganda (Multiple Choice)", naskah.BentukSoal);
+            Assert.Equal(12, naskah.SoalList.Sum(s => s.ButirPertanyaan.Count));
+        }
+
         [Fact]
         public void WordTabWritesTheMarkerAndOpenInWordEndsInTheCodesMessage()
         {
