@@ -235,9 +235,8 @@ namespace RpsObeGenerator
         private void LoadLibraryData()
         {
             _allItems = LibraryManager.GetSavedRpsList();
-            // Resets the view to the full list, so any search text still in the box is no longer
-            // applied after a reload.
-            RenderGrid(_allItems);
+            // Any search text still in the box stays applied after a reload.
+            FilterGrid(txtSearch.Text);
         }
 
         private void RenderGrid(List<LibraryItem> items)
