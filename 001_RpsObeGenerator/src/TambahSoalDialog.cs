@@ -433,8 +433,10 @@ namespace RpsObeGenerator
                     for (i = 0; i < item.ButirPertanyaan.Count; i++)
                     {
                         // Items are separated by one blank line, the same layout the generator and
-                        // template use, so the text can be parsed back into a list on save.
+                        // template use. The save splits the text only before numbered lines, so an
+                        // item stored without its number gets it here, or all items would merge.
                         if (i > 0) sb.AppendLine().AppendLine();
+                        if (!Regex.IsMatch(item.ButirPertanyaan[i], @"^\s*\d+[\.\)]")) sb.Append(_startButir + i).Append(". ");
                         sb.Append(item.ButirPertanyaan[i]);
                     }
                 }
@@ -738,7 +740,9 @@ namespace RpsObeGenerator
                 NomorButir = rangeLabel,
                 IndikatorMateri = txtIndikator.Text.Trim(),
                 NarasiPengantar = txtNarasi.Text.Trim(),
-                ButirPertanyaan = parsedList
+                ButirPertanyaan = parsedList,
+                // The editor does not show the rubric, so an edited question keeps its own.
+                RubrikPenskoran = _existingItem != null ? _existingItem.RubrikPenskoran : new List<string>()
             };
 
             this.DialogResult = DialogResult.OK;
