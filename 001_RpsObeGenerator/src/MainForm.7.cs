@@ -275,6 +275,8 @@ namespace RpsObeGenerator
                 // empty-list guard above keeps the division from hitting zero.
                 _currentNaskah.SoalList[i].BobotPoin = bobotDasar + (i < sisa ? 1 : 0);
             }
+            // The blueprint holds the old weights, so it is built again when next shown.
+            _currentNaskah.KisiKisiList = null;
 
             RenderNaskahSoalToUi(_currentNaskah);
             statusLabel.Text = "Bobot seluruh soal berhasil diratakan ke total 100 poin.";
@@ -502,6 +504,9 @@ namespace RpsObeGenerator
         private void RenumberNaskahSoal(NaskahSoalData naskah)
         {
             if (naskah == null || naskah.SoalList == null) return;
+            // The blueprint was built for the questions as they were, so it is dropped and built
+            // again from the edited paper when it is next shown.
+            naskah.KisiKisiList = null;
             int currentButirIndex = 1;
 
             for (int i = 0; i < naskah.SoalList.Count; i++)

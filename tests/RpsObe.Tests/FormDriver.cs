@@ -34,10 +34,11 @@ namespace RpsObe.Tests
         /// <summary>
         /// Runs action with the WinForms synchronization context (a BackgroundWorker reports back
         /// through it) while a timer answers each message box with answer, types file into a file
-        /// dialog and accepts it, and hands any other modal form to other once. Returns the
-        /// caption and text of each message box shown.
+        /// dialog (first choosing its filter number filter, when above 0) and accepts it, and hands
+        /// any other modal form to other once. Returns the caption and text of each message box
+        /// shown.
         /// </summary>
-        public static List<string> Answering(DialogResult answer, Action action, string file = null, Action<Form> other = null)
+        public static List<string> Answering(DialogResult answer, Action action, string file = null, Action<Form> other = null, int filter = 0)
         {
             var shown = new List<string>();
             var handled = new HashSet<Form>();
@@ -57,6 +58,7 @@ namespace RpsObe.Tests
                     }
                     else if (f.GetType().Name == "DialogForm")
                     {
+                        if (filter > 0) Controls(f).OfType<ComboBox>().First(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDownList).SelectedIndex = filter - 1;
                         Controls(f).OfType<ComboBox>().First(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown).Text = file;
                         Controls(f).OfType<Button>().First(b => b.Text == "Save" || b.Text == "Open").PerformClick();
                     }
