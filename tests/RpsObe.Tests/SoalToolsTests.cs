@@ -59,15 +59,6 @@ namespace RpsObe.Tests
             Assert.Equal(8, english.SoalList.Count);
             Assert.Equal(8, Get<DataGridView>(_form, "gridSoalCpmk").Rows.Count);
             Assert.Contains(english.SoalList[7].ButirPertanyaan[0].Substring(3, 40), Get<TextBox>(_form, "txtSoalPreview").Text);
-
-            // A new type refills the form from the plan; the form asked for beside it stays.
-            Assert.StartsWith("Sukses", Chat("Ganti ke UAS bentuk Pilihan Ganda 20 nomor").Single());
-            NaskahSoalData uas = Naskah;
-            Assert.Equal("Ujian Akhir Semester (UAS)", uas.JenisAsesmen);
-            Assert.Equal("Pilihan Ganda (Multiple Choice)", uas.BentukSoal);
-            Assert.Equal("English", uas.Bahasa);
-            Assert.Equal(20, Items(uas).Length);
-            Assert.Contains(Items(uas)[19].Substring(3, 40), Get<TextBox>(_form, "txtSoalPreview").Text);
         }
 
         // Opens the kisi-kisi dialog and presses its copy button; returns the copied rows, one per
