@@ -6,6 +6,7 @@ using System.Linq;
 using System.Xml.Linq;
 using RpsObeGenerator;
 using Xunit;
+using static RpsObe.Tests.FormDriver;
 
 namespace RpsObe.Tests
 {
@@ -47,7 +48,7 @@ namespace RpsObe.Tests
                 AiEngine.GenerateAll(rps);
             }
             jumlahTugas = rps.TargetJumlahTugas;
-            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".docx");
+            string path = Temp(".docx");
             DocxGenerator.GenerateDocx(rps, path);
             try
             {
@@ -108,7 +109,7 @@ namespace RpsObe.Tests
             NaskahSoalData naskah = SoalAiEngine.GenerateNaskahSoal(rps, jenis, "Senin, 1 Juni 2026", "08.00 - 09.40", "UPM Closed Book",
                 bentuk, "Sedang (Standar C3-C4)", bahasa, 5, false, "", "");
             bool english = bahasa.StartsWith("English");
-            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".docx");
+            string path = Temp(".docx");
             try
             {
                 SoalDocxGenerator.GenerateDocx(naskah, path);
@@ -155,7 +156,7 @@ namespace RpsObe.Tests
             NaskahSoalData naskah = SoalAiEngine.GenerateNaskahSoal(rps, "Ujian Tengah Semester (UTS)", "Senin, 1 Juni 2026", "08.00 - 09.40",
                 "UPM Closed Book", "Esai / Uraian Analitis (OBE)", "Sedang (Standar C3-C4)", "Bahasa Indonesia", 5, false, "", "");
             naskah.KisiKisiList = SoalAiEngine.GenerateKisiKisi(naskah, rps);
-            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".docx");
+            string path = Temp(".docx");
             try
             {
                 KisiKisiDocxGenerator.GenerateDocx(naskah, rps, path);

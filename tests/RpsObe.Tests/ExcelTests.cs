@@ -4,17 +4,13 @@ using System.Linq;
 using System.Xml.Linq;
 using RpsObeGenerator;
 using Xunit;
+using static RpsObe.Tests.FormDriver;
 
 namespace RpsObe.Tests
 {
     public class ExcelTests
     {
         static readonly XNamespace X = "http://schemas.openxmlformats.org/spreadsheetml/2006/main";
-
-        static string Temp(string ext)
-        {
-            return Path.Combine(Path.GetTempPath(), "excel_test_" + System.Guid.NewGuid().ToString("N") + ext);
-        }
 
         static string Cell(string xlsx, int sheet, string cellRef)
         {

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
@@ -73,6 +74,33 @@ namespace RpsObe.Tests
                 SynchronizationContext.SetSynchronizationContext(previous);
             }
             return shown;
+        }
+
+        /// <summary>
+        /// Runs Answering on open, which shows a modal dialog of type T, and runs steps on that
+        /// dialog from the dialog's own message loop, so the timer also answers the message boxes
+        /// and file dialogs its buttons show; closes the dialog if steps leave it open, and throws
+        /// what steps threw.
+        /// </summary>
+        public static List<string> InDialog<T>(DialogResult answer, Action open, Action<T> steps, string file = null, int filter = 0) where T : Form
+        {
+            Exception error = null;
+            var shown = Answering(answer, open, file, f =>
+            {
+                if (f is T) f.BeginInvoke((Action)delegate
+                {
+                    try { steps((T)f); }
+                    catch (Exception ex) { error = ex; }
+                    if (f.Visible) f.Close();
+                });
+            }, filter);
+            if (error != null) throw error;
+            return shown;
+        }
+
+        public static string Temp(string ext)
+        {
+            return Path.Combine(Path.GetTempPath(), "rps_test_" + Guid.NewGuid().ToString("N") + ext);
         }
 
         public static IEnumerable<Control> Controls(Control parent)

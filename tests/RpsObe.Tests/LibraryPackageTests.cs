@@ -36,25 +36,10 @@ namespace RpsObe.Tests
 
         string Cpmk { get { return (string)Get<DataGridView>(_form, "gridCpmk").Rows[0].Cells[1].Value; } }
 
-        static string Temp(string ext)
-        {
-            return Path.Combine(Path.GetTempPath(), "rps_library_" + Guid.NewGuid().ToString("N") + ext);
-        }
-
-        // Opens the library and runs steps on its dialog from the dialog's own message loop, so the
-        // message boxes and file dialogs its buttons show are answered too; closes it if left open.
+        // Opens the library and runs steps on its dialog, answering Yes to its confirmations.
         List<string> InLibrary(string file, Action<LibraryDialog> steps)
         {
-            Exception error = null;
-            var shown = Answering(DialogResult.Yes, () => Click(_form, "BtnOpenLibrary_Click"), file,
-                f => f.BeginInvoke((Action)delegate
-                {
-                    try { steps((LibraryDialog)f); }
-                    catch (Exception ex) { error = ex; }
-                    if (f.Visible) f.Close();
-                }));
-            if (error != null) throw error;
-            return shown;
+            return InDialog(DialogResult.Yes, () => Click(_form, "BtnOpenLibrary_Click"), steps, file);
         }
 
         static string[] Search(LibraryDialog dlg, string text)

@@ -215,11 +215,6 @@ namespace RpsObe.Tests
             Assert.True(File.Exists(Get<string>(_form, "_lastGeneratedFile")));
         }
     
-        static string Temp(string ext)
-        {
-            return Path.Combine(Path.GetTempPath(), "rps_mainform_" + Guid.NewGuid().ToString("N") + ext);
-        }
-
         // The picker the import shows for a file with several courses: take the second one.
         static void PickSecond(Form picker)
         {

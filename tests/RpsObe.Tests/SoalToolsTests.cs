@@ -24,13 +24,6 @@ namespace RpsObe.Tests
 
         NaskahSoalData Naskah { get { return Get<NaskahSoalData>(_form, "_currentNaskah"); } }
 
-        // A dialog's own buttons are pressed after the timer's tick returns, so the timer can
-        // answer the message boxes and dialogs they open.
-        static void Later(Form dialog, Action action)
-        {
-            dialog.BeginInvoke(action);
-        }
-
         static string[] Items(NaskahSoalData naskah)
         {
             return naskah.SoalList.SelectMany(s => s.ButirPertanyaan).ToArray();
@@ -39,14 +32,10 @@ namespace RpsObe.Tests
         // Opens the chat dialog, sends message through its own send button, and closes it.
         List<string> Chat(string message)
         {
-            return Answering(DialogResult.OK, () => Click(_form, "BtnOpenChatSoal_Click"), null, f =>
+            return InDialog<SoalChatDialog>(DialogResult.OK, () => Click(_form, "BtnOpenChatSoal_Click"), f =>
             {
-                if (f is SoalChatDialog) Later(f, () =>
-                {
-                    Get<TextBox>(f, "txtInput").Text = message;
-                    Get<Button>(f, "btnSend").PerformClick();
-                    f.Close();
-                });
+                Get<TextBox>(f, "txtInput").Text = message;
+                Get<Button>(f, "btnSend").PerformClick();
             });
         }
 
@@ -66,12 +55,11 @@ namespace RpsObe.Tests
         string[][] CopyKisiKisi()
         {
             int rows = -1;
-            var shown = Answering(DialogResult.OK, () => Click(_form, "BtnKisiKisiSoal_Click"), null, f => Later(f, () =>
+            var shown = InDialog<KisiKisiSoalDialog>(DialogResult.OK, () => Click(_form, "BtnKisiKisiSoal_Click"), f =>
             {
                 rows = Get<DataGridView>(f, "_grid").Rows.Count;
                 Controls(f).OfType<Button>().Single(b => b.Text.EndsWith("Salin Matriks", StringComparison.Ordinal)).PerformClick();
-                f.Close();
-            }));
+            });
             Assert.StartsWith("Berhasil Disalin", shown.Single());
             string[] lines = Clipboard.GetText().Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
             Assert.Equal(rows, lines.Length - 1);
@@ -114,7 +102,7 @@ namespace RpsObe.Tests
             Get<ComboBox>(_form, "cmbJenisAsesmenSoal").SelectedIndex = 0;
             ComboBox bentuk = Get<ComboBox>(_form, "cmbBentukSoal");
             bentuk.SelectedItem = "Pilihan Ganda (Multiple Choice)";
-            string aiken = Path.Combine(Path.GetTempPath(), "rps_lms_" + Guid.NewGuid().ToString("N") + ".txt");
+            string aiken = Temp(".txt");
             var shown = Answering(DialogResult.OK, () => Click(_form, "BtnExportLms_Click"), aiken, null, 1);
             Assert.Contains("Moodle Aiken Format", shown.Single());
 
@@ -134,7 +122,7 @@ namespace RpsObe.Tests
             // A mixed paper in GIFT: multiple choice with one "=" answer, essays with empty braces.
             bentuk.SelectedItem = "Campuran (Pilihan Ganda + Esai)";
             Answering(DialogResult.OK, () => Click(_form, "BtnGenerateSoalAi_Click"));
-            string gift = Path.Combine(Path.GetTempPath(), "rps_lms_" + Guid.NewGuid().ToString("N") + ".gift.txt");
+            string gift = Temp(".gift.txt");
             shown = Answering(DialogResult.OK, () => Click(_form, "BtnExportLms_Click"), gift, null, 2);
             Assert.Contains("Moodle GIFT Format", shown.Single());
             items = Items(Naskah);
