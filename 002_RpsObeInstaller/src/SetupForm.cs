@@ -279,11 +279,11 @@ namespace RpsObeInstaller
 "echo Menghapus RPS OBE AI Generator...\r\n" +
 "taskkill /F /IM RPS_OBE_AI_Generator.exe 2>nul\r\n" +
 "del /Q \"{0}\\RPS OBE AI Generator.lnk\" 2>nul\r\n" +
-"rmdir /S /Q \"{1}\" 2>nul\r\n" +
+"del /Q \"{1}\\RPS_OBE_AI_Generator.exe\" \"{1}\\Sampel RPS.docx\" \"{1}\\Sampel_Soal.docx\" \"{1}\\app_icon.ico\" \"{1}\\Uninstall.bat\" 2>nul & rmdir \"{1}\" 2>nul\r\n" +
 "echo Penghapusan selesai.\r\n" +
 "pause", Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory), targetDir);
-                // The script is written inside targetDir, which its own rmdir deletes, so it
-                // removes itself along with the install.
+                // The script deletes only the files placed above, itself among them, then the
+                // folder if nothing else is left in it: a picked folder may hold other data.
                 File.WriteAllText(uninstaller, batchScript);
 
                 progressBar.Visible = false;

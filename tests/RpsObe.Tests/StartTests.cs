@@ -39,7 +39,11 @@ namespace RpsObe.Tests
             }
             string exe = Path.Combine(target, "RPS_OBE_AI_Generator.exe");
             Assert.Equal(File.ReadAllBytes(typeof(MainForm).Assembly.Location), File.ReadAllBytes(exe));
-            Assert.Contains("rmdir /S /Q \"" + target + "\"", File.ReadAllText(Path.Combine(target, "Uninstall.bat")));
+            // The uninstaller deletes the installed files by name and the folder only when empty,
+            // so other data in a picked folder stays.
+            string script = File.ReadAllText(Path.Combine(target, "Uninstall.bat"));
+            Assert.Contains("del /Q \"" + target + "\\RPS_OBE_AI_Generator.exe\"", script);
+            Assert.Contains("rmdir \"" + target + "\"", script);
             Assert.Contains(exe, File.ReadAllText(Path.Combine(WordIntegration.GetWordStartupFolder(), "RPS_OBE_Integration.txt")));
             Directory.Delete(target, true);
         }
