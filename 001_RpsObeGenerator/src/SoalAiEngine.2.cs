@@ -247,9 +247,9 @@ namespace RpsObeGenerator
             // substrings such as "writing" or "english" catch broadly; "academic writing" is
             // treated as creative.
             bool isCreative = System.Text.RegularExpressions.Regex.IsMatch(lowerMk, "(creative writing|writing|penulisan kreatif|sastra|literature|puisi|prosa|cerpen|fiksi|drama|skenario)");
-            // Short alternatives such as "ept" can match inside unrelated words in the course
-            // name.
-            bool isGrammar = System.Text.RegularExpressions.Regex.IsMatch(lowerMk, "(grammar|tata bahasa|linguistik|linguistics|sintaksis|syntax|translation|penerjemahan|english|toefl|ielts|toeic|proficiency|kemahiran|ept|duolingo|structure|vocabulary)");
+            // The short keys "ept" and "structure" match only as whole words, so names such as
+            // "concepts" or "data structures" are not taken for a grammar course.
+            bool isGrammar = System.Text.RegularExpressions.Regex.IsMatch(lowerMk, @"(grammar|tata bahasa|linguistik|linguistics|sintaksis|syntax|translation|penerjemahan|english|toefl|ielts|toeic|proficiency|kemahiran|\bept\b|duolingo|\bstructure\b|vocabulary)");
 
             var soalEsaiAnalisis = new SoalItem
             {

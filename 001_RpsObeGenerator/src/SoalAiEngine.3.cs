@@ -36,10 +36,9 @@ namespace RpsObeGenerator
                     // change how some letters fold before matching.
                     bool isCreative = System.Text.RegularExpressions.Regex.IsMatch(s1Lower, @"(creative writing|writing|penulisan kreatif|sastra|literature|puisi|prosa|cerpen|fiksi|drama|skenario)");
                     bool isAcademic = System.Text.RegularExpressions.Regex.IsMatch(s1Lower, @"(grammar|tata bahasa|linguistik|linguistics|sintaksis|syntax|fonologi|morfologi|semantik|pragmatik|translation|penerjemahan)");
-                    // The short keyword "ept" has no word boundary, so it matches inside words
-                    // such as "concept" or "konsep". A course name containing it is routed to the
-                    // test-prep scenario even when no test is meant.
-                    bool isTest = System.Text.RegularExpressions.Regex.IsMatch(s1Lower, @"(toefl|ielts|toeic|proficiency|kemahiran|ept|duolingo|structure|vocabulary)");
+                    // The short keyword "ept" matches only as a whole word, so words such as
+                    // "concept" do not route a course to the test-prep scenario.
+                    bool isTest = System.Text.RegularExpressions.Regex.IsMatch(s1Lower, @"(toefl|ielts|toeic|proficiency|kemahiran|\bept\b|duolingo|structure|vocabulary)");
                     // The order of the checks sets the priority. A name matching both the test and
                     // creative patterns, or test and grammar, gets the test-prep scenario;
                     // creative beats grammar. For example, "Writing for TOEFL" matches isTest and

@@ -291,9 +291,9 @@ namespace RpsObeGenerator
             int idx = Math.Abs(step + RegenerationSeed * 3);
 
             string mkLower = (mk ?? "").ToLower();
-            // The patterns have no word boundaries and match anywhere in the lowercased course
-            // name. Short keys such as "ept" therefore also hit inside longer words.
-            bool isToeflIelts = System.Text.RegularExpressions.Regex.IsMatch(mkLower, @"(toefl|ielts|toeic|proficiency|kemahiran|ept|duolingo|structure|vocabulary)");
+            // The patterns match anywhere in the lowercased course name, except the short keys
+            // "ept" and "structure", which match only as whole words.
+            bool isToeflIelts = System.Text.RegularExpressions.Regex.IsMatch(mkLower, @"(toefl|ielts|toeic|proficiency|kemahiran|\bept\b|duolingo|\bstructure\b|vocabulary)");
             bool isCreativeWriting = System.Text.RegularExpressions.Regex.IsMatch(mkLower, @"(creative writing|writing|penulisan kreatif|sastra|literature|puisi|prosa|cerpen|fiksi|drama|skenario)");
             bool isGrammarLinguistics = System.Text.RegularExpressions.Regex.IsMatch(mkLower, @"(grammar|tata bahasa|linguistik|linguistics|sintaksis|syntax|translation|penerjemahan|english)");
 
@@ -361,7 +361,7 @@ namespace RpsObeGenerator
             }
 
             // Domain-specific translations
-            if (System.Text.RegularExpressions.Regex.IsMatch(clean, @"(toefl|ielts|toeic|ept|kemahiran|standar)")) {
+            if (System.Text.RegularExpressions.Regex.IsMatch(clean, @"(toefl|ielts|toeic|\bept\b|kemahiran|tes (ter)?standar)")) {
                 if (System.Text.RegularExpressions.Regex.IsMatch(clean, @"(tata bahasa|grammar|struktur|structure)")) return "advanced English syntactic structures, inversion, and error identification in standardized proficiency tests (TOEFL/IELTS)";
                 if (System.Text.RegularExpressions.Regex.IsMatch(clean, @"(kosakata|vocabulary|leksikal)")) return "academic vocabulary acquisition and contextual lexical precision in standardized testing";
                 if (System.Text.RegularExpressions.Regex.IsMatch(clean, @"(membaca|reading|komprehensi)")) return "critical reading comprehension, textual synthesis, and academic inference strategies";

@@ -146,8 +146,9 @@ namespace RpsObeGenerator
 
         public static AcademicDomain DetectDomain(RpsData rps)
         {
-            // Matching is on lowercase text with plain substrings and no word boundaries, so short
-            // keys such as "ept", "sdm" or "guru" can match inside unrelated words.
+            // Matching is on lowercase text with plain substrings. In the course name, "ept" and
+            // "structure" match only as whole words and "bahasa pemrograman" is not a language
+            // course; other short keys such as "sdm" or "guru" can match inside unrelated words.
             string mk = (rps.NamaMK ?? "").ToLower();
             string prodi = (rps.ProgramStudi ?? "").ToLower();
 
@@ -155,7 +156,7 @@ namespace RpsObeGenerator
             // language, business, law/social, education, health, engineering, informatics. A name
             // that hits several categories gets the earliest one. The study program and then the
             // subject group are checked only when the name matches nothing.
-            if (System.Text.RegularExpressions.Regex.IsMatch(mk, "(sastra|creative writing|writing|bahasa|english|linguistik|literature|literasi|puisi|prosa|cerpen|fiksi|drama|penerjemahan|translation|reading|grammar|speaking|listening|penulisan kreatif|toefl|ielts|toeic|ept|duolingo|proficiency|kemahiran bahasa|structure|vocabulary)"))
+            if (System.Text.RegularExpressions.Regex.IsMatch(mk, @"(sastra|creative writing|writing|bahasa(?! pemrograman)|english|linguistik|literature|literasi|puisi|prosa|cerpen|fiksi|drama|penerjemahan|translation|reading|grammar|speaking|listening|penulisan kreatif|toefl|ielts|toeic|\bept\b|duolingo|proficiency|kemahiran bahasa|\bstructure\b|vocabulary)"))
             {
                 return AcademicDomain.LiteratureLanguage;
             }

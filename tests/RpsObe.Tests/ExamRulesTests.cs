@@ -26,6 +26,23 @@ namespace RpsObe.Tests
             Assert.DoesNotContain(pg.SoalList, s => (s.NarasiPengantar ?? "").Contains("ESAI"));
         }
 
+        // A non-language course whose name or CPMK text holds "structure", "bahasa pemrograman"
+        // or "standar" must get no grammar or TOEFL items (null keeps the preset's name).
+        [Theory]
+        [InlineData("Data Structures", "Campuran (Pilihan Ganda + Esai)", "Indonesia")]
+        [InlineData("Bahasa Pemrograman", "Esai / Uraian Analitis (OBE)", "Indonesia")]
+        [InlineData(null, "Esai / Uraian Analitis (OBE)", "English")]
+        public void InformaticsCourseGetsNoLanguageItems(string namaMk, string bentuk, string bahasa)
+        {
+            var rps = new RpsData();
+            AiEngine.LoadPreset("Informatika / Pemrograman Web", rps);
+            if (namaMk != null) rps.NamaMK = namaMk;
+            NaskahSoalData paper = SoalAiEngine.GenerateNaskahSoal(rps, "Ujian Tengah Semester (UTS)", "Senin", "08.00", "Closed Book", bentuk, "Sedang", bahasa, false, null, null);
+            string text = new System.Web.Script.Serialization.JavaScriptSerializer().Serialize(paper);
+            Assert.DoesNotContain("TOEFL", text);
+            Assert.DoesNotContain("intaksis", text);
+        }
+
         // The chat chips for the medium and the hard level.
         [Theory]
         [InlineData("Ubah tingkat kesulitan ke Sedang standar C3-C4", "Sedang (Standar C3-C4)")]
