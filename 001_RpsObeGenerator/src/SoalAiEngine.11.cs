@@ -372,7 +372,7 @@ namespace RpsObeGenerator
                 case 8:
                     sb.AppendLine(nomor + ". Written Expression: Identifikasi SATU pilihan kata/frasa yang salah secara gramatikal: (" + poin + " poin)");
                     sb.AppendLine("   Advanced algorithmic simulations have enabled meteorologists to forecast severe typhoons with (A) remarkable (B) accurate and (C) unprecedented precision (D).");
-                    sb.AppendLine("   A. simulations");
+                    sb.AppendLine("   A. remarkable");
                     sb.AppendLine("   B. accurate");
                     sb.AppendLine("   C. unprecedented");
                     sb.AppendLine("   D. precision");

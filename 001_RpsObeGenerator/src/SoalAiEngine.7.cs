@@ -221,13 +221,13 @@ namespace RpsObeGenerator
             // The "Tugas N" checks run before the bare "Tugas" check so that a numbered assignment
             // keeps its number; with the bare check first, every assignment would map to plain
             // "Tugas".
-            if (jenis.IndexOf("Tugas 1", StringComparison.OrdinalIgnoreCase) >= 0) return "Tugas 1";
-            if (jenis.IndexOf("Tugas 2", StringComparison.OrdinalIgnoreCase) >= 0) return "Tugas 2";
-            // "Tugas 3" is matched as a substring, so a title such as "Tugas 30" or "Tugas 35"
-            // also maps here. In the same way, "Tugas 10" maps to "Tugas 1".
-            if (jenis.IndexOf("Tugas 3", StringComparison.OrdinalIgnoreCase) >= 0) return "Tugas 3";
-            if (jenis.IndexOf("Tugas 4", StringComparison.OrdinalIgnoreCase) >= 0) return "Tugas 4";
-            if (jenis.IndexOf("Tugas 5", StringComparison.OrdinalIgnoreCase) >= 0) return "Tugas 5";
+            if (Regex.IsMatch(jenis, @"Tugas 1(?!\d)", RegexOptions.IgnoreCase)) return "Tugas 1";
+            if (Regex.IsMatch(jenis, @"Tugas 2(?!\d)", RegexOptions.IgnoreCase)) return "Tugas 2";
+            // A digit after the number fails the match, so "Tugas 10" or "Tugas 30" falls to the
+            // bare "Tugas" rather than "Tugas 1" or "Tugas 3".
+            if (Regex.IsMatch(jenis, @"Tugas 3(?!\d)", RegexOptions.IgnoreCase)) return "Tugas 3";
+            if (Regex.IsMatch(jenis, @"Tugas 4(?!\d)", RegexOptions.IgnoreCase)) return "Tugas 4";
+            if (Regex.IsMatch(jenis, @"Tugas 5(?!\d)", RegexOptions.IgnoreCase)) return "Tugas 5";
             if (jenis.IndexOf("Tugas", StringComparison.OrdinalIgnoreCase) >= 0) return "Tugas";
             return "UTS";
         }

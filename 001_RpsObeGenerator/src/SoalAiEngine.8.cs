@@ -378,10 +378,9 @@ namespace RpsObeGenerator
                     if (cloudButir != null && cloudButir.Count > 0)
                     {
                         soal.ButirPertanyaan.AddRange(cloudButir);
-                        // On the cloud path only "Pilihan Ganda" selects the multiple-choice
-                        // introduction, while the template path below also accepts "Multiple
-                        // Choice".
-                        if (bentukSoal.IndexOf("Pilihan Ganda", StringComparison.OrdinalIgnoreCase) >= 0)
+                        // As on the template path below, "Pilihan Ganda" or "Multiple Choice"
+                        // selects the multiple-choice introduction.
+                        if (bentukSoal.IndexOf("Pilihan Ganda", StringComparison.OrdinalIgnoreCase) >= 0 || bentukSoal.IndexOf("Multiple Choice", StringComparison.OrdinalIgnoreCase) >= 0)
                         {
                             soal.IndikatorMateri = string.Format("Penguasaan konsep dan kemampuan analitis terkait {0} pada {1}.", topik, namaMK);
                             soal.NarasiPengantar = string.Format("Pilihlah salah satu jawaban yang paling tepat (A, B, C, D, atau E) untuk butir pertanyaan {0} berikut:", nomorButir);

@@ -534,11 +534,11 @@ namespace RpsObeGenerator
                     // because the replacement only runs on a non-empty Kode.
                     string cpmkKode = (isEng && !string.IsNullOrEmpty(cpmk.Kode)) ? cpmk.Kode.Replace("CPMK", "CLO") : rawCpmkKode;
 
-                    // In the Indonesian fallback text cpmk.Kode is used as is, and it may be null
-                    // here. The English text uses the resolved cpmkKode.
+                    // Both fallback texts use the resolved cpmkKode, so a null Kode still names
+                    // its outcome.
                     string cpmkDesc = cpmk.Deskripsi ?? (isEng
                         ? "Master and apply course learning outcome " + cpmkKode
-                        : "Menguasai dan mengaplikasikan capaian pembelajaran " + cpmk.Kode);
+                        : "Menguasai dan mengaplikasikan capaian pembelajaran " + cpmkKode);
 
                     SoalItem s = new SoalItem
                     {
