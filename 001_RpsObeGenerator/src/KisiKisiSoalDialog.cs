@@ -88,6 +88,9 @@ namespace RpsObeGenerator
             flow.Controls.Add(CreateInfoPill(isEng ? "⚖\uFE0F Bobot:" : "⚖\uFE0F Bobot:", _naskah.BobotAsesmen ?? "100%", Color.FromArgb(254, 226, 226), Color.FromArgb(153, 27, 27)));
             infoPanel.Controls.Add(flow);
             Controls.Add(infoPanel);
+            // Docking runs from the last-added control to the first, so each panel is brought to
+            // the front to dock after, and below, the panels added before it.
+            infoPanel.BringToFront();
 
             // DataGridView Blueprint
             Panel gridPanel = new Panel
@@ -136,6 +139,7 @@ namespace RpsObeGenerator
 
             gridPanel.Controls.Add(_grid);
             Controls.Add(gridPanel);
+            gridPanel.BringToFront();
 
             // Bottom Panel (Actions & Summary)
             Panel bottomPanel = new Panel

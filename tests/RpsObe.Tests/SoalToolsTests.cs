@@ -58,6 +58,11 @@ namespace RpsObe.Tests
             var shown = InDialog<KisiKisiSoalDialog>(DialogResult.OK, () => Click(_form, "BtnKisiKisiSoal_Click"), f =>
             {
                 rows = Get<DataGridView>(f, "_grid").Rows.Count;
+                // The title banner sits at the top, and it and the info panel lie above the grid,
+                // not over its column headers.
+                Control gridPanel = Get<DataGridView>(f, "_grid").Parent;
+                Assert.Equal(0, Controls(f).OfType<Label>().Single(l => l.Text.Contains("KISI-KISI PENULISAN")).Parent.Top);
+                Assert.All(f.Controls.Cast<Control>().Where(c => c.Dock == DockStyle.Top), c => Assert.True(c.Bottom <= gridPanel.Top));
                 Controls(f).OfType<Button>().Single(b => b.Text.EndsWith("Salin Matriks", StringComparison.Ordinal)).PerformClick();
             });
             Assert.StartsWith("Berhasil Disalin", shown.Single());
