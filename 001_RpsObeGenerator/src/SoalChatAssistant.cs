@@ -72,9 +72,9 @@ namespace RpsObeGenerator
                 result.NewBentukSoal = "Campuran (Pilihan Ganda + Esai)";
                 changeLogs.Add("📝 Bentuk Soal: Campuran (Pilihan Ganda + Esai)");
                 // NewJumlahSoal is still empty at this point because the count is parsed further
-                // down, so this default is always applied when the current count qualifies and is
-                // then overwritten if the message also gives a number. E.g. current 5 with
-                // "campuran 30 soal" logs 15 and then 30.
+                // down, so this default is applied when the current count qualifies and is then
+                // replaced, with its log line, if the message also gives a number. E.g. current 5
+                // with "campuran 30 soal" logs only 30.
                 if (!result.NewJumlahSoal.HasValue && currentJumlah < 10)
                 {
                     result.NewJumlahSoal = 15;
@@ -133,6 +133,7 @@ namespace RpsObeGenerator
                 // dropped silently, so any count default set above is kept.
                 if (num >= 1 && num <= 100)
                 {
+                    changeLogs.RemoveAll(l => l.StartsWith("🔢", StringComparison.Ordinal));
                     result.NewJumlahSoal = num;
                     changeLogs.Add($"🔢 Jumlah Soal: {num} Butir");
                 }
