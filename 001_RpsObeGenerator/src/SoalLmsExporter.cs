@@ -211,7 +211,7 @@ namespace RpsObeGenerator
                     else
                     {
                         // Soal Esai / Studi Kasus
-                        sb.AppendLine($"// Soal {nomor} - Bobot {soal.BobotPoin} Poin - Indikator: {soal.IndikatorMateri ?? ""}");
+                        sb.AppendLine($"// Soal {nomor} - Bobot {soal.BobotPoin / Math.Max(1, soal.ButirPertanyaan.Count)} Poin - Indikator: {soal.IndikatorMateri ?? ""}");
                         // Empty braces make GIFT treat the question as an essay with no answer
                         // choices.
                         sb.AppendLine($"::Q{nomor}::{cpmkPrefix}{EscapeGift(pertanyaan)} {{");
@@ -229,13 +229,14 @@ namespace RpsObeGenerator
         }
 
         /// <summary>
-        /// Prefixes GIFT control characters with a backslash so question text cannot open or close
-        /// answer blocks or set titles.
+        /// Prefixes GIFT control characters, and the backslash itself, with a backslash so question
+        /// text cannot open or close answer blocks or set titles.
         /// </summary>
         private static string EscapeGift(string text)
         {
             if (string.IsNullOrEmpty(text)) return "";
-            return text.Replace("~", "\\~")
+            return text.Replace("\\", "\\\\")
+                       .Replace("~", "\\~")
                        .Replace("=", "\\=")
                        .Replace("#", "\\#")
                        .Replace("{", "\\{")
