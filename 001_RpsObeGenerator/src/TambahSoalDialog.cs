@@ -402,7 +402,7 @@ namespace RpsObeGenerator
                 {
                     cmbBentukSoal.SelectedIndex = 2;
                 }
-                else if (item.IndikatorMateri != null && (item.IndikatorMateri.IndexOf("Isian", StringComparison.OrdinalIgnoreCase) >= 0 || item.IndikatorMateri.IndexOf("Praktikum", StringComparison.OrdinalIgnoreCase) >= 0))
+                else if (item.IndikatorMateri != null && (item.IndikatorMateri.IndexOf("Isian", StringComparison.OrdinalIgnoreCase) >= 0 || item.IndikatorMateri.IndexOf("Praktikum", StringComparison.OrdinalIgnoreCase) >= 0 || item.IndikatorMateri.IndexOf("Ketepatan definisi terminologi", StringComparison.OrdinalIgnoreCase) >= 0))
                 {
                     cmbBentukSoal.SelectedIndex = 3;
                 }
