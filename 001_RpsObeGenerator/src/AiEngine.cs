@@ -293,10 +293,8 @@ namespace RpsObeGenerator
         private static void EnsureCplCpmk(RpsData rps)
         {
             string mkName = string.IsNullOrWhiteSpace(rps.NamaMK) ? "Creative Writing" : rps.NamaMK;
-            // This test lacks the "penulisan kreatif" keyword that GenerateAll uses. A course
-            // named only "Penulisan Kreatif" gets generic CPL/CPMK but the creative-writing
-            // schedule.
-            bool isCw = mkName.ToLower().Contains("creative writing") || mkName.ToLower().Contains("sastra") || mkName.ToLower().Contains("writing");
+            // The same keywords as GenerateAll's test, so the CPL/CPMK match the schedule.
+            bool isCw = mkName.ToLower().Contains("creative writing") || mkName.ToLower().Contains("sastra") || mkName.ToLower().Contains("writing") || mkName.ToLower().Contains("penulisan kreatif");
 
             // Generate CPL if list is empty
             if (rps.CplList == null || rps.CplList.Count == 0)
@@ -615,8 +613,7 @@ namespace RpsObeGenerator
         /// <summary>
         /// This keyword test picks the fixed creative-writing content for topics, tasks and
         /// rubrics. Any course name containing "writing" qualifies, not only "creative writing".
-        /// EnsureCplCpmk runs its own, slightly different keyword test, so the two decisions are
-        /// made separately.
+        /// EnsureCplCpmk runs its own test with the same keywords, so the two decisions agree.
         /// </summary>
         private static bool IsCreativeWritingCourse(string mkName)
         {
@@ -1210,10 +1207,10 @@ namespace RpsObeGenerator
                 }
                 else if (targetTugas == 4)
                 {
-                    dict[3] = en ? "Criteria: Analytic Rubric; Form: Task 1 (Case Study) (Weight: 7%)" : "Kriteria: Rubrik Analitik; Bentuk: Tugas 1 (Studi Kasus) (Bobot: 7%)";
+                    dict[3] = en ? "Criteria: Analytic Rubric; Form: Task 1 (Case Study) (Weight: 8%)" : "Kriteria: Rubrik Analitik; Bentuk: Tugas 1 (Studi Kasus) (Bobot: 8%)";
                     dict[6] = en ? "Criteria: Critical Analysis Rubric; Form: Task 2 (Paper Review) (Weight: 8%)" : "Kriteria: Rubrik Analisis Kritis; Bentuk: Tugas 2 (Kajian Analitik) (Bobot: 8%)";
                     dict[10] = en ? "Criteria: Holistic Project Rubric; Form: Task 3 (PjBL Project) (Weight: 7%)" : "Kriteria: Rubrik Holistik Proyek; Bentuk: Tugas 3 (Project PjBL) (Bobot: 7%)";
-                    dict[13] = en ? "Criteria: Dossier Validation Rubric; Form: Task 4 (Quality Revision) (Weight: 8%)" : "Kriteria: Rubrik Validasi Portofolio; Bentuk: Tugas 4 (Validasi Mutu) (Bobot: 8%)";
+                    dict[13] = en ? "Criteria: Dossier Validation Rubric; Form: Task 4 (Quality Revision) (Weight: 7%)" : "Kriteria: Rubrik Validasi Portofolio; Bentuk: Tugas 4 (Validasi Mutu) (Bobot: 7%)";
                 }
                 else
                 {
@@ -1238,9 +1235,9 @@ namespace RpsObeGenerator
                 }
                 else if (targetTugas == 3)
                 {
-                    dict[4] = en ? "Criteria: Analytic Case Rubric; Form: Task 1 (Case Method) (Weight: 15%)" : "Kriteria: Rubrik Analitik Studi Kasus; Bentuk: Tugas 1 (Case Method) (Bobot: 15%)";
-                    dict[10] = en ? "Criteria: Holistic Project Rubric; Form: Task 2 (PjBL Project) (Weight: 15%)" : "Kriteria: Rubrik Holistik Proyek; Bentuk: Tugas 2 (Project-Based Learning / PjBL) (Bobot: 15%)";
-                    dict[13] = en ? "Criteria: Dossier Validation Rubric; Form: Task 3 (Quality Revision) (Weight: 10%)" : "Kriteria: Rubrik Validasi Portofolio; Bentuk: Tugas 3 (Dossier & Refleksi Mutu) (Bobot: 10%)";
+                    dict[4] = en ? "Criteria: Analytic Case Rubric; Form: Task 1 (Case Method) (Weight: 14%)" : "Kriteria: Rubrik Analitik Studi Kasus; Bentuk: Tugas 1 (Case Method) (Bobot: 14%)";
+                    dict[10] = en ? "Criteria: Holistic Project Rubric; Form: Task 2 (PjBL Project) (Weight: 13%)" : "Kriteria: Rubrik Holistik Proyek; Bentuk: Tugas 2 (Project-Based Learning / PjBL) (Bobot: 13%)";
+                    dict[13] = en ? "Criteria: Dossier Validation Rubric; Form: Task 3 (Quality Revision) (Weight: 13%)" : "Kriteria: Rubrik Validasi Portofolio; Bentuk: Tugas 3 (Dossier & Refleksi Mutu) (Bobot: 13%)";
                 }
                 else if (targetTugas == 4)
                 {
@@ -2248,7 +2245,7 @@ namespace RpsObeGenerator
                                 r.KurangKompeten = obj.ContainsKey("kurang") && obj["kurang"] != null ? obj["kurang"].ToString().Trim() : "-";
                                 r.TidakKompeten = obj.ContainsKey("tidak_kompeten") && obj["tidak_kompeten"] != null ? obj["tidak_kompeten"].ToString().Trim() : "-";
                                 // A bobot that does not parse as an integer defaults to 50.
-                                if (obj.ContainsKey("bobot") && int.TryParse(obj["bobot"].ToString(), out int b)) r.Bobot = b; else r.Bobot = 50;
+                                if (obj.ContainsKey("bobot") && obj["bobot"] != null && int.TryParse(obj["bobot"].ToString(), out int b)) r.Bobot = b; else r.Bobot = 50;
                                 list.Add(r);
                             }
                         }

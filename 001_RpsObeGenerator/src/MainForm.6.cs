@@ -91,10 +91,11 @@ namespace RpsObeGenerator
                                     : (cmbJenisAsesmenSoal != null ? cmbJenisAsesmenSoal.Text : "UTS");
 
             // These three flags are tested in the order UAS, Kuis, Tugas below. If none is set,
-            // the type is UTS, the default shortCode.
-            bool isUas = currentJenis.IndexOf("UAS", StringComparison.OrdinalIgnoreCase) >= 0;
-            bool isKuis = currentJenis.IndexOf("Kuis", StringComparison.OrdinalIgnoreCase) >= 0;
+            // the type is UTS, the default shortCode. An assignment is never UAS or Kuis, even
+            // when its title holds those letters, as "luas", "penguasaan" or "kuisioner" do.
             bool isTugas = currentJenis.IndexOf("Tugas", StringComparison.OrdinalIgnoreCase) >= 0;
+            bool isUas = !isTugas && currentJenis.IndexOf("UAS", StringComparison.OrdinalIgnoreCase) >= 0;
+            bool isKuis = !isTugas && currentJenis.IndexOf("Kuis", StringComparison.OrdinalIgnoreCase) >= 0;
 
             string shortCode = "UTS";
             int tugasNum = 1;
@@ -252,9 +253,9 @@ namespace RpsObeGenerator
                 }
                 else
                 {
-                    // UTS gets today's date, formatted with the current culture's month name, not
-                    // a date from the plan.
-                    txtHariTanggalSoal.Text = "Sabtu / " + DateTime.Now.ToString("dd MMMM yyyy");
+                    // UTS gets the date of the coming Saturday (today on a Saturday), formatted
+                    // with the current culture's month name, not a date from the plan.
+                    txtHariTanggalSoal.Text = "Sabtu / " + DateTime.Today.AddDays(DayOfWeek.Saturday - DateTime.Today.DayOfWeek).ToString("dd MMMM yyyy");
                 }
             }
 
@@ -449,6 +450,8 @@ namespace RpsObeGenerator
             // closes the dialog in the completed handler.
             bgWorker.RunWorkerAsync();
             progressDlg.ShowDialog(this);
+            progressDlg.Dispose();
+            bgWorker.Dispose();
         }
 
         private void BtnRegenerateSoal_Click(object sender, EventArgs e)

@@ -95,6 +95,36 @@ namespace RpsObe.Tests
             Assert.Equal(Rps.MingguList[7].MateriPustaka, Get<DataGridView>(_form, "gridMingguan").Rows[7].Cells[6].Value);
         }
 
+        // Each task week's weight text is the task's weight in the plan's weight table, for every
+        // task count the schedule lays out, with quizzes and without.
+        [Fact]
+        public void GeneratedWeeksGiveEachTaskItsWeightFromTheTable()
+        {
+            foreach (bool kuis in new[] { true, false })
+            {
+                for (int n = 1; n <= 5; n++)
+                {
+                    var rps = new RpsData { NamaMK = "Basis Data", TargetJumlahTugas = n, SertakanKuis = kuis };
+                    AiEngine.GenerateAll(rps);
+                    for (int t = 1; t <= n; t++)
+                    {
+                        int bobot = rps.BobotPenilaianList.Single(b => b.BentukPenilaian.StartsWith("Tugas " + t + " ")).BobotTotal;
+                        Assert.Contains("(Bobot: " + bobot + "%)", rps.MingguList.Single(m => m.AsesmenBobot.Contains("Tugas " + t + " ")).AsesmenBobot);
+                    }
+                }
+            }
+        }
+
+        // An assignment whose title holds the letters of UAS keeps the assignment's own weight.
+        [Fact]
+        public void AssignmentTitleHoldingUasLettersStaysAnAssignment()
+        {
+            Rps.TugasList[0].Judul = "Penguasaan Konsep Luas Bidang";
+            _form.PopulateJenisAsesmenSoalOptions();
+            Get<ComboBox>(_form, "cmbJenisAsesmenSoal").SelectedIndex = 3;
+            Assert.Equal(Rps.BobotPenilaianList.First(b => b.BentukPenilaian.Contains("Tugas 1")).BobotTotal + "%", Get<TextBox>(_form, "txtBobotAsesmenSoal").Text);
+        }
+
         [Fact]
         public void BahanKajianTopicsAreAddedAndDeleted()
         {
