@@ -23,11 +23,10 @@ namespace RpsObeGenerator
             // subCount is 4 or more; otherwise the question shows 25 points in total.
             if (p4 <= 0) { p1 = 8; p2 = 8; p3 = 9; p4 = 8; }
 
-            // This is a plain substring match on the lowercased course name, with no word
-            // boundaries. Any name containing one of these letter runs (for example "structure"
-            // inside "Data Structure") takes the proficiency-test wording. A null name is treated
-            // as empty.
-            bool isLanguageProficiency = System.Text.RegularExpressions.Regex.IsMatch((namaMk ?? "").ToLower(), @"(toefl|ielts|toeic|proficiency|kemahiran|ept|structure|vocabulary)");
+            // A substring match on the lowercased course name; the short keyword "ept" matches
+            // only as a whole word, so words such as "concept" do not take the proficiency-test
+            // wording. A null name is treated as empty.
+            bool isLanguageProficiency = System.Text.RegularExpressions.Regex.IsMatch((namaMk ?? "").ToLower(), @"(toefl|ielts|toeic|proficiency|kemahiran|\bept\b|structure|vocabulary)");
 
             if (isEnglish)
             {
