@@ -64,6 +64,8 @@ namespace RpsObeGenerator
                 ns.AddNamespace("w", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 
                 ProcessDocument(doc, naskah, ns);
+                // References to the style ids 5 and 6 take the names those styles get below.
+                RemapStyleRefs(doc, ns);
 
                 // Tulis kembali word/document.xml
                 docEntry.Delete();
@@ -102,9 +104,8 @@ namespace RpsObeGenerator
                                 sChanged = true;
                             }
                         }
-                        // Numeric style ids 5 and 6 are renamed rather than removed. Table
-                        // references in document.xml still point at the old ids, so those tables
-                        // only keep the style if the ids are remapped there too.
+                        // Numeric style ids 5 and 6 are renamed rather than removed; the
+                        // references to them, here and in document.xml, take the new ids.
                         XmlElement s5 = sdoc.SelectSingleNode("//w:style[@w:styleId='5']", sns) as XmlElement;
                         if (s5 != null)
                         {
@@ -121,6 +122,7 @@ namespace RpsObeGenerator
                             if (s6n != null) s6n.SetAttribute("w:val", "Table Exam Header");
                             sChanged = true;
                         }
+                        if (RemapStyleRefs(sdoc, sns)) sChanged = true;
                         // Any w:w width value containing a decimal point is truncated at the
                         // point, for example "2880.5" becomes "2880". The fraction is dropped
                         // rather than rounded.
@@ -1405,6 +1407,19 @@ namespace RpsObeGenerator
             XmlElement t = docCreateText(p.OwnerDocument, text, mainNs);
             r.AppendChild(t);
             p.AppendChild(r);
+        }
+
+        /// <summary>
+        /// Points every reference to the style ids 5 and 6 at the names GenerateDocx gives those
+        /// styles in styles.xml; returns whether any reference was changed.
+        /// </summary>
+        private static bool RemapStyleRefs(XmlDocument d, XmlNamespaceManager ns)
+        {
+            string w = ns.LookupNamespace("w");
+            XmlNodeList refs = d.SelectNodes("//*[(self::w:pStyle or self::w:rStyle or self::w:tblStyle or self::w:basedOn or self::w:next or self::w:link) and (@w:val='5' or @w:val='6')]", ns);
+            foreach (XmlElement r in refs)
+                r.SetAttribute("val", w, r.GetAttribute("val", w) == "5" ? "TableCpmkMatrix" : "TableExamHeader");
+            return refs.Count > 0;
         }
 
         private static XmlElement docCreateText(XmlDocument doc, string text, string wNs)

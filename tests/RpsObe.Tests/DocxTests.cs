@@ -146,6 +146,53 @@ namespace RpsObe.Tests
             finally { File.Delete(path); }
         }
 
+        // A Sampel_Soal.docx of the user's own whose tables use style id 5, one of those the
+        // generator renames in styles.xml: each table must still name a style that is there.
+        [Fact]
+        public void ExamPaperDocxKeepsTheTableStylesOfAUserTemplate()
+        {
+            string dir = Temp("");
+            Directory.CreateDirectory(dir);
+            string template = Path.Combine(dir, "Sampel_Soal.docx");
+            using (Stream s = typeof(SoalDocxGenerator).Assembly.GetManifestResourceStream("RpsObeGenerator.soal_template.docx"))
+            using (FileStream f = File.Create(template)) s.CopyTo(f);
+            using (ZipArchive zip = ZipFile.Open(template, ZipArchiveMode.Update))
+            {
+                XDocument d;
+                using (Stream s = zip.GetEntry("word/document.xml").Open()) d = XDocument.Load(s);
+                foreach (XElement t in d.Descendants(W + "tblPr")) t.AddFirst(new XElement(W + "tblStyle", new XAttribute(W + "val", "5")));
+                zip.GetEntry("word/document.xml").Delete();
+                using (Stream s = zip.CreateEntry("word/document.xml").Open()) d.Save(s);
+                using (Stream s = zip.CreateEntry("word/styles.xml").Open())
+                    new XDocument(new XElement(W + "styles", new XAttribute(XNamespace.Xmlns + "w", W), new XElement(W + "style", new XAttribute(W + "type", "table"), new XAttribute(W + "styleId", "5"),
+                        new XElement(W + "name", new XAttribute(W + "val", "Grid Table 5"))))).Save(s);
+            }
+            var rps = new RpsData();
+            AiEngine.LoadPreset("Sastra & Bahasa Inggris (Creative Writing)", rps);
+            NaskahSoalData naskah = SoalAiEngine.GenerateNaskahSoal(rps, "Ujian Tengah Semester (UTS)", "Senin, 1 Juni 2026", "08.00 - 09.40",
+                "UPM Closed Book", "Esai / Uraian Analitis (OBE)", "Sedang (Standar C3-C4)", "Bahasa Indonesia", 5, false, "", "");
+            string cwd = Environment.CurrentDirectory;
+            string path = Temp(".docx");
+            try
+            {
+                Environment.CurrentDirectory = dir;
+                SoalDocxGenerator.GenerateDocx(naskah, path);
+                List<string> ids;
+                using (ZipArchive zip = ZipFile.OpenRead(path))
+                using (Stream s = zip.GetEntry("word/styles.xml").Open())
+                    ids = XDocument.Load(s).Descendants(W + "style").Select(e => (string)e.Attribute(W + "styleId")).ToList();
+                List<string> used = ReadBody(path).Descendants(W + "tblStyle").Select(e => (string)e.Attribute(W + "val")).ToList();
+                Assert.Equal(2, used.Count);
+                foreach (string id in used) Assert.Contains(id, ids);
+            }
+            finally
+            {
+                Environment.CurrentDirectory = cwd;
+                File.Delete(path);
+                Directory.Delete(dir, true);
+            }
+        }
+
         // The kisi-kisi dialog's Word export: the blueprint that BtnKisiKisiSoal_Click attaches,
         // written by KisiKisiDocxGenerator.
         [Fact]
