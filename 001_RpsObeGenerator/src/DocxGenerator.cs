@@ -334,10 +334,9 @@ namespace RpsObeGenerator
                             headerCells = headerRow.SelectNodes("./w:tc", ns);
                         }
 
-                        // Extra columns are removed only while more than 6 cells remain. The row
-                        // never drops below 3 CPMK columns, even when cpmkCount is 1 or 2. Unused
-                        // columns are left with their template text.
-                        while (headerCells.Count > (3 + cpmkCount) && headerCells.Count > 6)
+                        // Extra columns are removed down to one per CPMK, so the row lines up with
+                        // the merged rows, whose second cell spans 2 + cpmkCount columns.
+                        while (headerCells.Count > (3 + cpmkCount))
                         {
                             headerRow.RemoveChild(headerCells[headerCells.Count - 1]);
                             headerCells = headerRow.SelectNodes("./w:tc", ns);
@@ -441,9 +440,9 @@ namespace RpsObeGenerator
                             targetRow.AppendChild(clone);
                             cells = targetRow.SelectNodes("./w:tc", ns);
                         }
-                        // This uses the same lower limit of 6 cells as the header, so the body and
+                        // This trims to the same 3 + cpmkCount cells as the header, so the body and
                         // header columns stay aligned.
-                        while (cells.Count > (3 + cpmkCount) && cells.Count > 6)
+                        while (cells.Count > (3 + cpmkCount))
                         {
                             targetRow.RemoveChild(cells[cells.Count - 1]);
                             cells = targetRow.SelectNodes("./w:tc", ns);

@@ -108,7 +108,7 @@ namespace RpsObeGenerator
                 sb.AppendLine("  Bahasa Naskah : Bahasa Indonesia");
                 sb.AppendLine("==========================================================================");
                 sb.AppendLine("Program Studi : " + naskah.ProgramStudi);
-                sb.AppendLine("Kode MK / SKS : " + naskah.KodeMK + " (" + naskah.Semester + ")");
+                sb.AppendLine("Kode MK       : " + naskah.KodeMK + " (Semester " + naskah.Semester + ")");
                 sb.AppendLine("Dosen Pengampu: " + naskah.DosenPengampu);
                 sb.AppendLine("Waktu / Sifat : " + naskah.JamWaktu + " (" + naskah.SifatUjian + ")");
                 sb.AppendLine("Bobot Asesmen : " + naskah.BobotAsesmen);
