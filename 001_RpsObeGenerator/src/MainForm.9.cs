@@ -54,6 +54,9 @@ namespace RpsObeGenerator
                         // Parsing writes straight into _rps. BindDataToUi below then pushes those
                         // values back to the form.
                         parsedSuccessfully = AiEngine.ParseAndApplyAiResponse(geminiResult, _rps);
+                        // A reply that cannot be read as RPS data fails the run like any other
+                        // error, so it is never reported as integrated.
+                        if (!parsedSuccessfully) throw new FormatException("Respons AI tidak dapat dibaca sebagai data RPS.");
                     }
                 );
 

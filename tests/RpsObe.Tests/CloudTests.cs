@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Net;
 using System.Net.Sockets;
+using System.Text;
 using System.Windows.Forms;
 using RpsObeGenerator;
 using Xunit;
@@ -71,26 +72,43 @@ namespace RpsObe.Tests
             }
         }
 
-        // A failed call on the worker thread comes out of the progress dialog as the handler's
-        // own error message, and the plan keeps its weeks.
+        // A failed call on the worker thread, or a reply that is not RPS data, comes out of the
+        // progress dialog as the handler's own error message, and the plan keeps its weeks.
         [Fact]
         public void FailedOnlineCallEndsInTheHandlersMessage()
         {
             string address = Environment.GetEnvironmentVariable("RPS_OBE_GEMINI_URL");
-            Environment.SetEnvironmentVariable("RPS_OBE_GEMINI_URL", "http://127.0.0.1:1");
+            var prose = new HttpListener();
+            prose.Prefixes.Add(address + "/prosa/");
+            prose.Start();
+            prose.BeginGetContext(ar =>
+            {
+                HttpListenerContext ctx = prose.EndGetContext(ar);
+                byte[] reply = Encoding.UTF8.GetBytes("{\"candidates\":[{\"content\":{\"parts\":[{\"text\":\"Maaf, RPS belum dapat saya susun.\"}]}}]}");
+                ctx.Response.OutputStream.Write(reply, 0, reply.Length);
+                ctx.Response.Close();
+            }, null);
             try
             {
-                using (var form = new MainForm())
+                foreach (string url in new[] { "http://127.0.0.1:1", address + "/prosa" })
                 {
-                    form.Show();
-                    FormDriver.Get<TextBox>(form, "txtGeminiKey").Text = "AIzaTestKey";
-                    string week = FormDriver.Get<RpsData>(form, "_rps").MingguList[1].MateriPustaka;
-                    var shown = FormDriver.Answering(DialogResult.OK, () => FormDriver.Click(form, "BtnRunAi_Click"));
-                    Assert.StartsWith("Online AI Error: Gagal memanggil Online AI API", Assert.Single(shown));
-                    Assert.Equal(week, FormDriver.Get<RpsData>(form, "_rps").MingguList[1].MateriPustaka);
+                    Environment.SetEnvironmentVariable("RPS_OBE_GEMINI_URL", url);
+                    using (var form = new MainForm())
+                    {
+                        form.Show();
+                        FormDriver.Get<TextBox>(form, "txtGeminiKey").Text = "AIzaTestKey";
+                        string week = FormDriver.Get<RpsData>(form, "_rps").MingguList[1].MateriPustaka;
+                        var shown = FormDriver.Answering(DialogResult.OK, () => FormDriver.Click(form, "BtnRunAi_Click"));
+                        Assert.StartsWith("Online AI Error: Gagal memanggil Online AI API", Assert.Single(shown));
+                        Assert.Equal(week, FormDriver.Get<RpsData>(form, "_rps").MingguList[1].MateriPustaka);
+                    }
                 }
             }
-            finally { Environment.SetEnvironmentVariable("RPS_OBE_GEMINI_URL", address); }
+            finally
+            {
+                Environment.SetEnvironmentVariable("RPS_OBE_GEMINI_URL", address);
+                prose.Close();
+            }
         }
 
         // BtnGenerateSoalAi_Click with Online selected: the paper's questions and case tables come from the reply.
