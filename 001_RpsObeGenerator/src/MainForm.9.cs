@@ -54,6 +54,9 @@ namespace RpsObeGenerator
                         // Parsing writes straight into _rps. BindDataToUi below then pushes those
                         // values back to the form.
                         parsedSuccessfully = AiEngine.ParseAndApplyAiResponse(geminiResult, _rps);
+                        // A reply that cannot be read as RPS data fails the run like any other
+                        // error, so it is never reported as integrated.
+                        if (!parsedSuccessfully) throw new FormatException("Respons AI tidak dapat dibaca sebagai data RPS.");
                     }
                 );
 
@@ -285,6 +288,8 @@ namespace RpsObeGenerator
             // Passing null means no file is chosen beforehand. DoImportRpsPackage takes the path
             // from elsewhere.
             menu.Items.Add("📦 Impor Berkas Paket RPS (.rps / .json)...", null, delegate(object s, EventArgs a) { DoImportRpsPackage(null); });
+            // Released after it closes; the dispose is posted, so a clicked item still runs.
+            menu.Closed += delegate { BeginInvoke(new Action(menu.Dispose)); };
 
             Control ctrl = sender as Control;
             if (ctrl != null)
