@@ -230,6 +230,7 @@ namespace RpsObeGenerator
 
             // UTS
             ToolStripMenuItem titemUtsToolbar = new ToolStripMenuItem("📝 Generate Soal UTS (Ujian Tengah Semester) ▸");
+            titemUtsToolbar.Click += delegate(object s, EventArgs e) { QuickGenerateSoal("UTS", "Esai / Uraian Analitis (OBE)"); };
             ToolStripMenuItem submenuUtsToolbar = new ToolStripMenuItem("✍️ Bentuk Esai / Uraian Analitis (OBE)");
             submenuUtsToolbar.Click += delegate(object s, EventArgs e) { QuickGenerateSoal("UTS", "Esai / Uraian Analitis (OBE)"); };
             ToolStripMenuItem submenuPgUtsToolbar = new ToolStripMenuItem("🔘 Bentuk Pilihan Ganda (Multiple Choice)");
@@ -241,6 +242,7 @@ namespace RpsObeGenerator
 
             // UAS
             ToolStripMenuItem titemUasToolbar = new ToolStripMenuItem("📝 Generate Soal UAS (Ujian Akhir Semester) ▸");
+            titemUasToolbar.Click += delegate(object s, EventArgs e) { QuickGenerateSoal("UAS", "Esai / Uraian Analitis (OBE)"); };
             ToolStripMenuItem submenuUasToolbar = new ToolStripMenuItem("✍️ Bentuk Esai / Uraian Analitis (OBE)");
             submenuUasToolbar.Click += delegate(object s, EventArgs e) { QuickGenerateSoal("UAS", "Esai / Uraian Analitis (OBE)"); };
             ToolStripMenuItem submenuPgUasToolbar = new ToolStripMenuItem("🔘 Bentuk Pilihan Ganda (Multiple Choice)");

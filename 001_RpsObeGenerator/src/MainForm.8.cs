@@ -589,8 +589,6 @@ namespace RpsObeGenerator
             menu.Items.Add("Sastra & Bahasa Inggris (Creative Writing)", null, (s, a) => { AiEngine.LoadPreset("Sastra & Bahasa Inggris (Creative Writing)", _rps); BindDataToUi(); });
             menu.Items.Add("Teknik Informatika (Pemrograman Web & API)", null, (s, a) => { AiEngine.LoadPreset("Informatika / Pemrograman Web", _rps); BindDataToUi(); });
             menu.Items.Add("Manajemen & Bisnis (Digital Marketing)", null, (s, a) => { AiEngine.LoadPreset("Manajemen Pemasaran Digital", _rps); BindDataToUi(); });
-            // Released after it closes; the dispose is posted, so a clicked item still runs.
-            menu.Closed += (s, a) => BeginInvoke(new Action(menu.Dispose));
             menu.Show(btnLoadPreset, new Point(0, btnLoadPreset.Height));
         }
 

@@ -288,8 +288,6 @@ namespace RpsObeGenerator
             // Passing null means no file is chosen beforehand. DoImportRpsPackage takes the path
             // from elsewhere.
             menu.Items.Add("📦 Impor Berkas Paket RPS (.rps / .json)...", null, delegate(object s, EventArgs a) { DoImportRpsPackage(null); });
-            // Released after it closes; the dispose is posted, so a clicked item still runs.
-            menu.Closed += delegate { BeginInvoke(new Action(menu.Dispose)); };
 
             Control ctrl = sender as Control;
             if (ctrl != null)
