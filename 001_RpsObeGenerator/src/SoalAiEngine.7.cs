@@ -214,10 +214,12 @@ namespace RpsObeGenerator
             // type.
             if (string.IsNullOrEmpty(jenis)) return "UTS";
             // Matching is by substring and ignores case, and the first hit wins. "UTS" is tested
-            // before "UAS", so a string holding both maps to "UTS".
-            if (jenis.IndexOf("UTS", StringComparison.OrdinalIgnoreCase) >= 0) return "UTS";
-            if (jenis.IndexOf("UAS", StringComparison.OrdinalIgnoreCase) >= 0) return "UAS";
-            if (jenis.IndexOf("Kuis", StringComparison.OrdinalIgnoreCase) >= 0) return "Kuis";
+            // before "UAS", so a string holding both maps to "UTS". An assignment is never UTS,
+            // UAS or Kuis, even when its title holds those letters, as "luas" does.
+            bool isTugas = jenis.IndexOf("Tugas", StringComparison.OrdinalIgnoreCase) >= 0;
+            if (!isTugas && jenis.IndexOf("UTS", StringComparison.OrdinalIgnoreCase) >= 0) return "UTS";
+            if (!isTugas && jenis.IndexOf("UAS", StringComparison.OrdinalIgnoreCase) >= 0) return "UAS";
+            if (!isTugas && jenis.IndexOf("Kuis", StringComparison.OrdinalIgnoreCase) >= 0) return "Kuis";
             // The "Tugas N" checks run before the bare "Tugas" check so that a numbered assignment
             // keeps its number; with the bare check first, every assignment would map to plain
             // "Tugas".

@@ -220,11 +220,12 @@ namespace RpsObeGenerator
             // switches the output to English; null or empty means Indonesian.
             bool isEnglish = !string.IsNullOrEmpty(naskah.Bahasa) && naskah.Bahasa.IndexOf("eng", StringComparison.OrdinalIgnoreCase) >= 0;
             // JenisAsesmen is dereferenced without a null check, so a null value throws here.
-            // Matching order matters: a value containing both "UAS" and "Tugas" is labelled UAS,
-            // and anything unmatched defaults to UTS.
+            // An assignment keeps its label even when its title holds "UAS" or "Kuis" letters, as
+            // "luas" does; anything unmatched defaults to UTS.
             string jenisShort = "UTS";
-            if (naskah.JenisAsesmen.IndexOf("UAS", StringComparison.OrdinalIgnoreCase) >= 0) jenisShort = "UAS";
-            else if (naskah.JenisAsesmen.IndexOf("Kuis", StringComparison.OrdinalIgnoreCase) >= 0) jenisShort = isEnglish ? "Quiz" : "Kuis";
+            bool isTugasLabel = naskah.JenisAsesmen.IndexOf("Tugas", StringComparison.OrdinalIgnoreCase) >= 0;
+            if (!isTugasLabel && naskah.JenisAsesmen.IndexOf("UAS", StringComparison.OrdinalIgnoreCase) >= 0) jenisShort = "UAS";
+            else if (!isTugasLabel && naskah.JenisAsesmen.IndexOf("Kuis", StringComparison.OrdinalIgnoreCase) >= 0) jenisShort = isEnglish ? "Quiz" : "Kuis";
             else if (naskah.JenisAsesmen.IndexOf("Tugas", StringComparison.OrdinalIgnoreCase) >= 0)
             {
                 // Extracts a task number, so "Tugas 2" gives "Tugas 2" or "Assignment 2". A word
@@ -433,8 +434,9 @@ namespace RpsObeGenerator
             // must be kept in step.
             bool isEnglish = !string.IsNullOrEmpty(naskah.Bahasa) && naskah.Bahasa.IndexOf("eng", StringComparison.OrdinalIgnoreCase) >= 0;
             string jenisShort = "UTS";
-            if (naskah.JenisAsesmen.IndexOf("UAS", StringComparison.OrdinalIgnoreCase) >= 0) jenisShort = "UAS";
-            else if (naskah.JenisAsesmen.IndexOf("Kuis", StringComparison.OrdinalIgnoreCase) >= 0) jenisShort = isEnglish ? "Quiz" : "Kuis";
+            bool isTugasLabel = naskah.JenisAsesmen.IndexOf("Tugas", StringComparison.OrdinalIgnoreCase) >= 0;
+            if (!isTugasLabel && naskah.JenisAsesmen.IndexOf("UAS", StringComparison.OrdinalIgnoreCase) >= 0) jenisShort = "UAS";
+            else if (!isTugasLabel && naskah.JenisAsesmen.IndexOf("Kuis", StringComparison.OrdinalIgnoreCase) >= 0) jenisShort = isEnglish ? "Quiz" : "Kuis";
             else if (naskah.JenisAsesmen.IndexOf("Tugas", StringComparison.OrdinalIgnoreCase) >= 0)
             {
                 var m = System.Text.RegularExpressions.Regex.Match(naskah.JenisAsesmen, @"\bTugas\s*(\d+)\b", System.Text.RegularExpressions.RegexOptions.IgnoreCase);

@@ -115,14 +115,18 @@ namespace RpsObe.Tests
             }
         }
 
-        // An assignment whose title holds the letters of UAS keeps the assignment's own weight.
+        // An assignment whose title holds the letters of UAS keeps the assignment's own weight,
+        // in the form and in the paper generated for it.
         [Fact]
         public void AssignmentTitleHoldingUasLettersStaysAnAssignment()
         {
             Rps.TugasList[0].Judul = "Penguasaan Konsep Luas Bidang";
             _form.PopulateJenisAsesmenSoalOptions();
-            Get<ComboBox>(_form, "cmbJenisAsesmenSoal").SelectedIndex = 3;
-            Assert.Equal(Rps.BobotPenilaianList.First(b => b.BentukPenilaian.Contains("Tugas 1")).BobotTotal + "%", Get<TextBox>(_form, "txtBobotAsesmenSoal").Text);
+            var jenis = Get<ComboBox>(_form, "cmbJenisAsesmenSoal");
+            jenis.SelectedIndex = 3;
+            int bobot = Rps.BobotPenilaianList.First(b => b.BentukPenilaian.Contains("Tugas 1")).BobotTotal;
+            Assert.Equal(bobot + "%", Get<TextBox>(_form, "txtBobotAsesmenSoal").Text);
+            Assert.StartsWith(bobot + "%", SoalAiEngine.GenerateNaskahSoal(Rps, jenis.Text, "Senin", "08.00", "Take Home").BobotAsesmen);
         }
 
         [Fact]
