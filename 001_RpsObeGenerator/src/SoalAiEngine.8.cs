@@ -99,7 +99,7 @@ namespace RpsObeGenerator
             if (rps.MingguList != null && rps.MingguList.Count > 0)
             {
                 prompt.AppendLine();
-                bool isUas = jenisAsesmen != null && jenisAsesmen.IndexOf("UAS", StringComparison.OrdinalIgnoreCase) >= 0 && jenisAsesmen.IndexOf("Tugas", StringComparison.OrdinalIgnoreCase) < 0;
+                bool isUas = GetShortJenis(jenisAsesmen) == "UAS";
                 // UAS material is taken from weeks 9 to 16 and every other assessment from weeks 1
                 // to 8, with both ends inclusive. Weeks outside the chosen range are left out of
                 // the prompt.

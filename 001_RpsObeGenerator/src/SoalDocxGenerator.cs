@@ -226,7 +226,7 @@ namespace RpsObeGenerator
             bool isTugasLabel = naskah.JenisAsesmen.IndexOf("Tugas", StringComparison.OrdinalIgnoreCase) >= 0;
             if (!isTugasLabel && naskah.JenisAsesmen.IndexOf("UAS", StringComparison.OrdinalIgnoreCase) >= 0) jenisShort = "UAS";
             else if (!isTugasLabel && naskah.JenisAsesmen.IndexOf("Kuis", StringComparison.OrdinalIgnoreCase) >= 0) jenisShort = isEnglish ? "Quiz" : "Kuis";
-            else if (naskah.JenisAsesmen.IndexOf("Tugas", StringComparison.OrdinalIgnoreCase) >= 0)
+            else if (isTugasLabel)
             {
                 // Extracts a task number, so "Tugas 2" gives "Tugas 2" or "Assignment 2". A word
                 // such as "Tugas Akhir" has no digits and gets the plain label.
@@ -437,7 +437,7 @@ namespace RpsObeGenerator
             bool isTugasLabel = naskah.JenisAsesmen.IndexOf("Tugas", StringComparison.OrdinalIgnoreCase) >= 0;
             if (!isTugasLabel && naskah.JenisAsesmen.IndexOf("UAS", StringComparison.OrdinalIgnoreCase) >= 0) jenisShort = "UAS";
             else if (!isTugasLabel && naskah.JenisAsesmen.IndexOf("Kuis", StringComparison.OrdinalIgnoreCase) >= 0) jenisShort = isEnglish ? "Quiz" : "Kuis";
-            else if (naskah.JenisAsesmen.IndexOf("Tugas", StringComparison.OrdinalIgnoreCase) >= 0)
+            else if (isTugasLabel)
             {
                 var m = System.Text.RegularExpressions.Regex.Match(naskah.JenisAsesmen, @"\bTugas\s*(\d+)\b", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
                 jenisShort = m.Success ? (isEnglish ? "Assignment " : "Tugas ") + m.Groups[1].Value : (isEnglish ? "Assignment" : "Tugas");
