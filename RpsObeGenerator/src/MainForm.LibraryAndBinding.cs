@@ -615,12 +615,12 @@ namespace RpsObeGenerator
                 // The wrapper adapts Action<Action<string>> to ThreadStart. Each status message
                 // goes through the dialog instead of touching form controls from the worker
                 // thread.
-                ThreadStart workAction2 = delegate {
+                ThreadStart threadBody = delegate {
                     try { workAction(delegate(string message) { dlg.UpdateStatus(message); }); }
                     catch (Exception ex) { dlg.Error = ex; }
                     dlg.BeginInvoke(new Action(dlg.EndProgress));
                 };
-                Thread t = new Thread(workAction2);
+                Thread t = new Thread(threadBody);
                 // A background thread does not keep the process alive if the form closes while the
                 // AI work is still running.
                 t.IsBackground = true;
