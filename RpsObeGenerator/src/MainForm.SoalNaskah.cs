@@ -530,12 +530,12 @@ namespace RpsObeGenerator
                 {
                     for (int j = 0; j < s.ButirPertanyaan.Count; j++)
                     {
-                        int b = startButir + j;
+                        int nomorButir = startButir + j;
                         // Only a number at the very start of the item, followed by "." or ")", is
                         // replaced, and always with the "N." form. Item text that does not start
                         // with a number is left unchanged, and the preview then adds its own
                         // number.
-                        s.ButirPertanyaan[j] = Regex.Replace(s.ButirPertanyaan[j], @"^\s*\d+[\.\)]", b + ".");
+                        s.ButirPertanyaan[j] = Regex.Replace(s.ButirPertanyaan[j], @"^\s*\d+[\.\)]", nomorButir + ".");
                     }
                 }
             }
