@@ -196,7 +196,7 @@ namespace RpsObeGenerator
                 progressBar.Style = ProgressBarStyle.Marquee;
 
                 string docxPath = EnsureDocxGenerated();
-                string msg = WordIntegration.OpenInWord(docxPath);
+                WordIntegration.OpenInWord(docxPath);
 
                 progressBar.Visible = false;
                 statusLabel.Text = "Dokumen dibuka di Word: " + Path.GetFileName(docxPath);

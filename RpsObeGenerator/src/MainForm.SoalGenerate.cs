@@ -580,8 +580,7 @@ namespace RpsObeGenerator
             if (result.NewJumlahSoal.HasValue && numJumlahSoal != null)
             {
                 // Clamped to 1..100. For example, 0 becomes 1 and 250 becomes 100.
-                int val = Math.Max(1, Math.Min(100, result.NewJumlahSoal.Value));
-                numJumlahSoal.Value = val;
+                numJumlahSoal.Value = Math.Max(1, Math.Min(100, result.NewJumlahSoal.Value));
             }
 
             // Generation runs after all settings are applied, because it reads its inputs from the
