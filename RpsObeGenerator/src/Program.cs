@@ -12,7 +12,7 @@ namespace RpsObeGenerator
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
 
-            // [COMPATIBILITY FIX] Memaksa penggunaan protokol enkripsi TLS modern 
+            // Memaksa penggunaan protokol enkripsi TLS modern 
             // agar mesin .NET Framework 4.0/4.5 lama tetap bisa melakukan HTTPS request ke server modern
             try
             {
