@@ -74,8 +74,8 @@ namespace RpsObeGenerator
                 var m = Regex.Match(existingItem.NomorButir, @"\d+");
                 if (m.Success)
                 {
-                    int s;
-                    if (int.TryParse(m.Value, out s) && s > 0) _startButir = s;
+                    int start;
+                    if (int.TryParse(m.Value, out start) && start > 0) _startButir = start;
                 }
             }
 
@@ -667,9 +667,9 @@ namespace RpsObeGenerator
             {
                 for (int i = 0; i < jumlah; i++)
                 {
-                    int nomorBtn = _startButir + i;
+                    int nomorButir = _startButir + i;
                     if (i > 0) sb.AppendLine().AppendLine();
-                    sb.AppendLine($"{nomorBtn}. [Tuliskan stem pertanyaan pilihan ganda Anda di sini] ({skorPerButir} poin)");
+                    sb.AppendLine($"{nomorButir}. [Tuliskan stem pertanyaan pilihan ganda Anda di sini] ({skorPerButir} poin)");
                     sb.AppendLine("   A. [Pilihan A]");
                     sb.AppendLine("   B. [Pilihan B]");
                     sb.AppendLine("   C. [Pilihan C]");
@@ -685,18 +685,18 @@ namespace RpsObeGenerator
             {
                 for (int i = 0; i < jumlah; i++)
                 {
-                    int nomorBtn = _startButir + i;
+                    int nomorButir = _startButir + i;
                     if (i > 0) sb.AppendLine().AppendLine();
-                    sb.Append($"{nomorBtn}. Pernyataan: [Tuliskan pernyataan teoretis di sini]. [Benar / Salah] - Berikan alasan ilmiah Anda! ({skorPerButir} poin)");
+                    sb.Append($"{nomorButir}. Pernyataan: [Tuliskan pernyataan teoretis di sini]. [Benar / Salah] - Berikan alasan ilmiah Anda! ({skorPerButir} poin)");
                 }
             }
             else
             {
                 for (int i = 0; i < jumlah; i++)
                 {
-                    int nomorBtn = _startButir + i;
+                    int nomorButir = _startButir + i;
                     if (i > 0) sb.AppendLine().AppendLine();
-                    sb.Append($"{nomorBtn}. [Tuliskan butir pertanyaan analitis / instruksi kerja di sini] ({skorPerButir} poin)");
+                    sb.Append($"{nomorButir}. [Tuliskan butir pertanyaan analitis / instruksi kerja di sini] ({skorPerButir} poin)");
                 }
             }
             txtButirPertanyaan.Text = sb.ToString();
