@@ -58,8 +58,8 @@ namespace RpsObeGenerator
             // parsed items, below.
             if (string.IsNullOrWhiteSpace(cloudResult)) return null;
 
-            List<string> cleanOptions = ParseButirTextToList(cloudResult.Trim());
-            return cleanOptions.Count > 0 ? cleanOptions : null;
+            List<string> parsedButir = ParseButirTextToList(cloudResult.Trim());
+            return parsedButir.Count > 0 ? parsedButir : null;
         }
 
         /// <summary>
@@ -162,8 +162,8 @@ namespace RpsObeGenerator
                     {
                         // Only the first C1–C6 code is taken and uppercased, so "c4 (Analisis)"
                         // becomes "C4". Text without such a code is copied unchanged.
-                        Match cm = Regex.Match(s.LevelKognitif, @"C[1-6]", RegexOptions.IgnoreCase);
-                        if (cm.Success) bloom = cm.Value.ToUpper();
+                        Match bloomMatch = Regex.Match(s.LevelKognitif, @"C[1-6]", RegexOptions.IgnoreCase);
+                        if (bloomMatch.Success) bloom = bloomMatch.Value.ToUpper();
                         else bloom = s.LevelKognitif;
                     }
                     else
