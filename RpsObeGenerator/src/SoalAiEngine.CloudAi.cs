@@ -399,7 +399,7 @@ namespace RpsObeGenerator
             // The checks run in order: multiple choice, case study, short answer, true/false. The
             // first match wins, and anything unmatched becomes an essay. "Kasus" alone is enough
             // to count as a case study.
-            bool isPiliGanda = (bentukSoal.IndexOf("Pilihan Ganda", StringComparison.OrdinalIgnoreCase) >= 0 || bentukSoal.IndexOf("Multiple Choice", StringComparison.OrdinalIgnoreCase) >= 0);
+            bool isPilihanGanda = (bentukSoal.IndexOf("Pilihan Ganda", StringComparison.OrdinalIgnoreCase) >= 0 || bentukSoal.IndexOf("Multiple Choice", StringComparison.OrdinalIgnoreCase) >= 0);
             bool isStudiKasus = ((bentukSoal.IndexOf("Studi Kasus", StringComparison.OrdinalIgnoreCase) >= 0 || bentukSoal.IndexOf("Kasus", StringComparison.OrdinalIgnoreCase) >= 0) || bentukSoal.IndexOf("Proyek", StringComparison.OrdinalIgnoreCase) >= 0);
             bool isIsian = (bentukSoal.IndexOf("Isian Singkat", StringComparison.OrdinalIgnoreCase) >= 0 || bentukSoal.IndexOf("Praktikum", StringComparison.OrdinalIgnoreCase) >= 0);
             bool isBenarSalah = (bentukSoal.IndexOf("Benar / Salah", StringComparison.OrdinalIgnoreCase) >= 0 || bentukSoal.IndexOf("True/False", StringComparison.OrdinalIgnoreCase) >= 0);
@@ -409,7 +409,7 @@ namespace RpsObeGenerator
             int butirBobot = (bobotPoin / butirCount);
             int sisaBobot = (bobotPoin % butirCount);
 
-            if (isPiliGanda)
+            if (isPilihanGanda)
             {
                 soal.IndikatorMateri = string.Format("Penguasaan konsep dan kemampuan analitis terkait {0} pada {1}.", topik, namaMK);
                 soal.NarasiPengantar = string.Format("Pilihlah salah satu jawaban yang paling tepat (A, B, C, D, atau E) untuk butir pertanyaan {0} berikut:", nomorButir);
