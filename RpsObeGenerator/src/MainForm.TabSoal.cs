@@ -111,25 +111,25 @@ namespace RpsObeGenerator
 
             // Auto-adjust question count settings based on exam Format (MCQ/Esai)
             cmbBentukSoal.SelectedIndexChanged += (s, e) => {
-                string b = cmbBentukSoal.Text;
+                string bentuk = cmbBentukSoal.Text;
                 // "Campuran (Pilihan Ganda + Esai)" also contains "Pilihan Ganda", so the pure
                 // multiple-choice branch must exclude "Campuran". Without that check the mixed
                 // format would only get the MCQ bump and never the fixed 15.
-                if (b.IndexOf("Pilihan Ganda", StringComparison.OrdinalIgnoreCase) >= 0 && b.IndexOf("Campuran", StringComparison.OrdinalIgnoreCase) < 0)
+                if (bentuk.IndexOf("Pilihan Ganda", StringComparison.OrdinalIgnoreCase) >= 0 && bentuk.IndexOf("Campuran", StringComparison.OrdinalIgnoreCase) < 0)
                 {
                     // Pure multiple choice raises the count to 20 only when it is still at 5 or
                     // below, so a larger count the lecturer already chose is kept. For example, 5
                     // becomes 20 and 30 stays 30.
                     if (numJumlahSoal.Value <= 5) numJumlahSoal.Value = 20;
                 }
-                else if (b.IndexOf("Campuran", StringComparison.OrdinalIgnoreCase) >= 0)
+                else if (bentuk.IndexOf("Campuran", StringComparison.OrdinalIgnoreCase) >= 0)
                 {
                     // Mixed, case-study and project formats overwrite the count unconditionally.
-                    // Each value used here (20, 15, 4, 5) lies inside the 1–100 range set at line
-                    // 80, so setting Value never throws.
+                    // Each value used here (20, 15, 4, 5) lies inside the 1–100 range set above,
+                    // so setting Value never throws.
                     numJumlahSoal.Value = 15;
                 }
-                else if (b.IndexOf("Studi Kasus", StringComparison.OrdinalIgnoreCase) >= 0 || b.IndexOf("PjBL", StringComparison.OrdinalIgnoreCase) >= 0)
+                else if (bentuk.IndexOf("Studi Kasus", StringComparison.OrdinalIgnoreCase) >= 0 || bentuk.IndexOf("PjBL", StringComparison.OrdinalIgnoreCase) >= 0)
                 {
                     numJumlahSoal.Value = 4;
                 }
@@ -169,15 +169,15 @@ namespace RpsObeGenerator
             btnExportLms.FlatAppearance.BorderColor = Color.FromArgb(203, 213, 225);
             btnExportLms.Click += new EventHandler(BtnExportLms_Click);
 
-            Button btnLoadHarness = new Button { Text = "Muat dari RPS", Size = new Size(110, 32), BackColor = Color.White, ForeColor = Color.FromArgb(51, 65, 85), FlatStyle = FlatStyle.Flat, Font = new Font("Segoe UI", 8.5F, FontStyle.Bold), Cursor = Cursors.Hand };
-            btnLoadHarness.FlatAppearance.BorderColor = Color.FromArgb(203, 213, 225);
-            btnLoadHarness.Click += (s, e) => {
+            Button btnLoadFromRps = new Button { Text = "Muat dari RPS", Size = new Size(110, 32), BackColor = Color.White, ForeColor = Color.FromArgb(51, 65, 85), FlatStyle = FlatStyle.Flat, Font = new Font("Segoe UI", 8.5F, FontStyle.Bold), Cursor = Cursors.Hand };
+            btnLoadFromRps.FlatAppearance.BorderColor = Color.FromArgb(203, 213, 225);
+            btnLoadFromRps.Click += (s, e) => {
                 // The current UI values are written back to the data first, so the edits are not
                 // lost when the assessment options are rebuilt from the RPS and the weight is
                 // refilled.
                 SaveUiToData();
                 // Repopulating can change the selected assessment type. Weight is then refilled
-                // explicitly in case the selection index did not change and the handler at line 36
+                // explicitly in case the selection index did not change and the handler set above
                 // did not fire.
                 PopulateJenisAsesmenSoalOptions();
                 AutoFillBobotFromRps();
@@ -190,7 +190,7 @@ namespace RpsObeGenerator
 
             // The buttons sit in one non-wrapping row 38 px high. On a narrow window the buttons
             // at the end are cut off rather than moved to a new line.
-            paramPanelRow3.Controls.AddRange(new Control[] { btnGenerateSoalAi, btnRegenerateSoal, btnChatAiDialog, btnExportSoalDocx, btnOpenWordSoal, btnExportLms, btnSoalGrid, btnLoadHarness });
+            paramPanelRow3.Controls.AddRange(new Control[] { btnGenerateSoalAi, btnRegenerateSoal, btnChatAiDialog, btnExportSoalDocx, btnOpenWordSoal, btnExportLms, btnSoalGrid, btnLoadFromRps });
 
             // Row 4: Direct AI Chat Input Bar inline at top
             TableLayoutPanel quickChatTable = new TableLayoutPanel { Dock = DockStyle.Top, Height = 36, ColumnCount = 4, RowCount = 1, BackColor = Color.FromArgb(245, 243, 255), Padding = new Padding(4, 3, 4, 3) };
