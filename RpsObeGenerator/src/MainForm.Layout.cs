@@ -222,11 +222,11 @@ namespace RpsObeGenerator
             menuSoalToolbar.Font = new Font("Segoe UI", 9F, FontStyle.Regular);
 
             // Header Kelompok
-            ToolStripMenuItem theHeaderToolbar = new ToolStripMenuItem("PILIH JENIS SOAL / EVALUASI:");
-            theHeaderToolbar.Enabled = false;
-            theHeaderToolbar.Font = new Font("Segoe UI", 8.5F, FontStyle.Bold);
-            theHeaderToolbar.ForeColor = Color.DimGray;
-            menuSoalToolbar.Items.Add(theHeaderToolbar);
+            ToolStripMenuItem titemHeaderToolbar = new ToolStripMenuItem("PILIH JENIS SOAL / EVALUASI:");
+            titemHeaderToolbar.Enabled = false;
+            titemHeaderToolbar.Font = new Font("Segoe UI", 8.5F, FontStyle.Bold);
+            titemHeaderToolbar.ForeColor = Color.DimGray;
+            menuSoalToolbar.Items.Add(titemHeaderToolbar);
 
             // UTS
             ToolStripMenuItem titemUtsToolbar = new ToolStripMenuItem("📝 Generate Soal UTS (Ujian Tengah Semester) ▸");
@@ -275,14 +275,14 @@ namespace RpsObeGenerator
             menuSoalToolbar.Items.Add(new ToolStripSeparator());
 
             // CONTROLS
-            ToolStripMenuItem titemViewBobotToolbar = new ToolStripMenuItem("📋 Lihat & Ekspor Kisi-Kisi Soal (OBE Blueprint)...");
-            titemViewBobotToolbar.Font = new Font("Segoe UI", 9F, FontStyle.Bold);
-            titemViewBobotToolbar.ForeColor = Color.FromArgb(13, 148, 136);
-            titemViewBobotToolbar.Click += delegate(object s, EventArgs e) { 
+            ToolStripMenuItem titemKisiKisiToolbar = new ToolStripMenuItem("📋 Lihat & Ekspor Kisi-Kisi Soal (OBE Blueprint)...");
+            titemKisiKisiToolbar.Font = new Font("Segoe UI", 9F, FontStyle.Bold);
+            titemKisiKisiToolbar.ForeColor = Color.FromArgb(13, 148, 136);
+            titemKisiKisiToolbar.Click += delegate(object s, EventArgs e) { 
                 tabControlMain.SelectedTab = tabSoal; 
                 BtnKisiKisiSoal_Click(s, e); 
             };
-            menuSoalToolbar.Items.Add(titemViewBobotToolbar);
+            menuSoalToolbar.Items.Add(titemKisiKisiToolbar);
 
             ToolStripMenuItem titemManageSoalToolbar = new ToolStripMenuItem("🔍 Buka Tab 8 (Kelola Naskah Soal Lengkap)");
             titemManageSoalToolbar.Font = new Font("Segoe UI", 9F, FontStyle.Bold);
