@@ -158,13 +158,13 @@ namespace RpsObeGenerator
             int ry = 6;
             var cplHeader = new Panel { Location = new Point(8, ry), Height = 28, Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right };
             cplHeader.Width = Math.Max(300, rightPanel.ClientSize.Width - 16);
-            var csNameLbl = new Label { Text = "Capaian Pembelajaran Lulusan (CPL) Prodi pada MK Ini:", Font = new Font("Segoe UI", 9f, FontStyle.Bold), Location = new Point(0, 4), AutoSize = true };
+            var cplTitleLbl = new Label { Text = "Capaian Pembelajaran Lulusan (CPL) Prodi pada MK Ini:", Font = new Font("Segoe UI", 9f, FontStyle.Bold), Location = new Point(0, 4), AutoSize = true };
             // The button sits at the header's right edge as computed now; the right anchor keeps
             // it there when the header widens.
             var btnCplImport = new Button { Text = "📊 Import Excel", Size = new Size(110, 26), Anchor = AnchorStyles.Top | AnchorStyles.Right, Location = new Point(cplHeader.Width - 112, 1), BackColor = Color.FromArgb(240, 253, 250), ForeColor = Color.FromArgb(13, 148, 136), FlatStyle = FlatStyle.Flat, Font = new Font("Segoe UI", 8f, FontStyle.Bold), Cursor = Cursors.Hand };
             btnCplImport.FlatAppearance.BorderColor = Color.FromArgb(45, 212, 191);
             btnCplImport.Click += BtnImportExcel_Click;
-            cplHeader.Controls.AddRange(new Control[] { csNameLbl, btnCplImport });
+            cplHeader.Controls.AddRange(new Control[] { cplTitleLbl, btnCplImport });
             rightPanel.Controls.Add(cplHeader);
             ry += 30;
             gridCpl = new DataGridView(); gridCpl.Location = new Point(8, ry); gridCpl.Height = 110; gridCpl.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
@@ -184,8 +184,8 @@ namespace RpsObeGenerator
             cplButtons.Controls.Add(btnAddCpl); cplButtons.Controls.Add(btnDelCpl);
             rightPanel.Controls.Add(cplButtons);
             ry += 34;
-            var csGoalsLbl = new Label { Text = "Capaian Pembelajaran Mata Kuliah (CPMK) & CPL yang Didukung:", Font = new Font("Segoe UI", 9f, FontStyle.Bold), Location = new Point(8, ry), AutoSize = true };
-            rightPanel.Controls.Add(csGoalsLbl);
+            var cpmkTitleLbl = new Label { Text = "Capaian Pembelajaran Mata Kuliah (CPMK) & CPL yang Didukung:", Font = new Font("Segoe UI", 9f, FontStyle.Bold), Location = new Point(8, ry), AutoSize = true };
+            rightPanel.Controls.Add(cpmkTitleLbl);
             ry += 22;
             gridCpmk = new DataGridView(); gridCpmk.Location = new Point(8, ry); gridCpmk.Height = 110; gridCpmk.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
             gridCpmk.AllowUserToAddRows = false; gridCpmk.AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.Fill;
@@ -203,10 +203,10 @@ namespace RpsObeGenerator
             // grid nothing is removed, but the sync still runs.
             btnDelCpmk = new Button { Text = "- Hapus CPMK", Size = new Size(98, 28), BackColor = Color.FromArgb(243, 244, 246), FlatStyle = FlatStyle.Flat }; btnDelCpmk.Click += (s, e) => { if (gridCpmk.SelectedRows.Count > 0) gridCpmk.Rows.RemoveAt(gridCpmk.SelectedRows[0].Index); else if (gridCpmk.Rows.Count > 0) gridCpmk.Rows.RemoveAt(gridCpmk.Rows.Count - 1); SyncCpmkToAllTabs(); };
             btnPasteCpmk = new Button { Text = "📋 Tempel Excel", Size = new Size(115, 28), BackColor = Color.FromArgb(240, 253, 250), ForeColor = Color.FromArgb(13, 148, 136), FlatStyle = FlatStyle.Flat, Font = new Font("Segoe UI", 8.5f, FontStyle.Bold), Cursor = Cursors.Hand };
-            System.Windows.Forms.ToolTip _ttpcpmk = new System.Windows.Forms.ToolTip(); _ttpcpmk.SetToolTip(btnPasteCpmk, "Tempel mapping CPMK dari Excel (Clipboard)");
+            System.Windows.Forms.ToolTip cpmkToolTip = new System.Windows.Forms.ToolTip(); cpmkToolTip.SetToolTip(btnPasteCpmk, "Tempel mapping CPMK dari Excel (Clipboard)");
             btnPasteCpmk.FlatAppearance.BorderColor = Color.FromArgb(94, 234, 212); btnPasteCpmk.Click += (s, e) => DoPasteCpmkFromClipboard();
             btnImportCpmk = new Button { Text = "📥 Impor Excel", Size = new Size(110, 28), BackColor = Color.FromArgb(239, 246, 255), ForeColor = Color.FromArgb(29, 78, 216), FlatStyle = FlatStyle.Flat, Font = new Font("Segoe UI", 8.5f, FontStyle.Bold), Cursor = Cursors.Hand };
-            _ttpcpmk.SetToolTip(btnImportCpmk, "Impor file Excel / CSV kurikulum CPMK...");
+            cpmkToolTip.SetToolTip(btnImportCpmk, "Impor file Excel / CSV kurikulum CPMK...");
             btnImportCpmk.FlatAppearance.BorderColor = Color.FromArgb(147, 197, 253); btnImportCpmk.Click += (s, e) => DoImportCpmkFile();
             cpmkButtons.Controls.Add(btnAddCpmk); cpmkButtons.Controls.Add(btnDelCpmk); cpmkButtons.Controls.Add(btnPasteCpmk); cpmkButtons.Controls.Add(btnImportCpmk);
             rightPanel.Controls.Add(cpmkButtons);
