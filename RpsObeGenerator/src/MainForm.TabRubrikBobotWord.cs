@@ -95,10 +95,10 @@ namespace RpsObeGenerator
             // The assignment count comes from _rps when it is positive, otherwise from the numeric
             // control, and is never less than 1. This yields labels "TUGAS I".."TUGAS n", then UTS
             // and UAS.
-            int nTs = (_rps != null && _rps.TargetJumlahTugas > 0) ? _rps.TargetJumlahTugas : (int)numJumlahTugas.Value;
-            if (nTs < 1) nTs = 1;
+            int jumlahTugas = (_rps != null && _rps.TargetJumlahTugas > 0) ? _rps.TargetJumlahTugas : (int)numJumlahTugas.Value;
+            if (jumlahTugas < 1) jumlahTugas = 1;
 
-            for (int i = 1; i <= nTs; i++)
+            for (int i = 1; i <= jumlahTugas; i++)
             {
                 cmbRubrikSelector.Items.Add("TUGAS " + DocxGenerator.ToRoman(i));
             }
@@ -234,8 +234,8 @@ namespace RpsObeGenerator
             // Jika bobot belum di-generate, generate otomatis
             if (_rps.BobotPenilaianList == null || _rps.BobotPenilaianList.Count == 0)
             {
-                int nTs = (_rps.TargetJumlahTugas > 0) ? _rps.TargetJumlahTugas : 3;
-                _rps.BobotPenilaianList = AiEngine.GenerateBobotPenilaian(_rps.CpmkList, nTs, _rps.SertakanKuis);
+                int jumlahTugas = (_rps.TargetJumlahTugas > 0) ? _rps.TargetJumlahTugas : 3;
+                _rps.BobotPenilaianList = AiEngine.GenerateBobotPenilaian(_rps.CpmkList, jumlahTugas, _rps.SertakanKuis);
             }
 
             foreach (BobotItem b in _rps.BobotPenilaianList)
@@ -378,7 +378,7 @@ namespace RpsObeGenerator
             Panel wrapW = new Panel { Dock = DockStyle.Top, Height = 135 };
             lblWordStatus = new Label { Text = "Memeriksa status Microsoft Word...", Font = new Font("Segoe UI", 10.5f, FontStyle.Bold), Location = new Point(10, 10), AutoSize = true };
 
-            FlowLayoutPanel fl2 = new FlowLayoutPanel { Location = new Point(10, 42), Height = 44, AutoSize = true };
+            FlowLayoutPanel wordButtons = new FlowLayoutPanel { Location = new Point(10, 42), Height = 44, AutoSize = true };
             btnInstallAddin = new Button
             {
                 Text = "🔗 Pasang Ribbon Add-In ke Office Word",
@@ -404,14 +404,14 @@ namespace RpsObeGenerator
             };
             // The startup folder is created if it is absent so Explorer opens an existing path.
             btnOpenStartupFolder.Click += (s, e) => {
-                string sp = WordIntegration.GetWordStartupFolder();
-                if (!System.IO.Directory.Exists(sp)) System.IO.Directory.CreateDirectory(sp);
-                System.Diagnostics.Process.Start("explorer.exe", sp);
+                string startupFolder = WordIntegration.GetWordStartupFolder();
+                if (!System.IO.Directory.Exists(startupFolder)) System.IO.Directory.CreateDirectory(startupFolder);
+                System.Diagnostics.Process.Start("explorer.exe", startupFolder);
             };
-            fl2.Controls.AddRange(new Control[] { btnInstallAddin, btnOpenStartupFolder });
+            wordButtons.Controls.AddRange(new Control[] { btnInstallAddin, btnOpenStartupFolder });
 
             Label lblInstr = new Label { Text = "Petunjuk Penggunaan & Standar Akreditasi OBE:", Font = new Font("Segoe UI", 10, FontStyle.Bold), Location = new Point(10, 100), AutoSize = true };
-            wrapW.Controls.AddRange(new Control[] { lblWordStatus, fl2, lblInstr });
+            wrapW.Controls.AddRange(new Control[] { lblWordStatus, wordButtons, lblInstr });
 
             rtfGuide = new RichTextBox();
             rtfGuide.Dock = DockStyle.Fill;
