@@ -27,9 +27,9 @@ namespace RpsObeGenerator
     {
         public static string GetLibraryDirectory()
         {
-            // Despite the variable name, this is the local, not roaming, application data folder.
-            string roaming = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
-            string libDir = Path.Combine(roaming, "RPS_OBE_Generator", "Library");
+            // This is the local, not roaming, application data folder.
+            string localAppData = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
+            string libDir = Path.Combine(localAppData, "RPS_OBE_Generator", "Library");
             if (!Directory.Exists(libDir))
             {
                 Directory.CreateDirectory(libDir);
