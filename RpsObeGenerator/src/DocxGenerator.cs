@@ -464,7 +464,7 @@ namespace RpsObeGenerator
                         }
                     }
 
-                    // --- FIX GRIDSPANS FOR STATIC ROWS (Pustaka Utama, Pendukung, Media) ---
+                    // --- Gridspans for static rows (Pustaka Utama, Pendukung, Media) ---
                     int totalGridSpan = 2 + cpmkCount;
                     XmlNodeList allT4Rows = t4.SelectNodes("./w:tr", ns);
                     foreach (XmlElement tRow in allT4Rows)
