@@ -81,8 +81,8 @@ namespace RpsObeGenerator
                         // writes the full new XML rather than overlaying the old compressed bytes,
                         // which could leave stale trailing data.
                         ZipArchiveEntry newEntry = archive.CreateEntry("word/document.xml", CompressionLevel.Optimal);
-                        using (Stream writer = newEntry.Open())
-                        using (StreamWriter streamWriter = new StreamWriter(writer, Encoding.UTF8))
+                        using (Stream newEntryStream = newEntry.Open())
+                        using (StreamWriter streamWriter = new StreamWriter(newEntryStream, Encoding.UTF8))
                         {
                             // Saving through the StreamWriter writes a UTF-8 declaration that
                             // matches the writer's encoding.
@@ -650,7 +650,7 @@ namespace RpsObeGenerator
                 // Tugas 2 is in Table 9 (Index 9)
                 if (tables.Count >= 11 && rps.TugasList.Count >= 2)
                 {
-                    TugasItem t2 = rps.TugasList[1];
+                    TugasItem tugas2 = rps.TugasList[1];
                     XmlNodeList t9Rows = tables[9].SelectNodes("./w:tr", ns);
                     // The row indexes 1, 2, 3 and 5 follow the layout of the assignment 2 header
                     // table. Row 4 is a label row and is not touched.
@@ -675,7 +675,7 @@ namespace RpsObeGenerator
                         XmlNodeList cellsJudul = t9Rows[5].SelectNodes("./w:tc", ns);
                         if (cellsJudul.Count >= 1)
                         {
-                            SetCellText((XmlElement)cellsJudul[0], "Tugas 2: " + t2.Judul + "\nPustaka: " + t2.Pustaka, ns);
+                            SetCellText((XmlElement)cellsJudul[0], "Tugas 2: " + tugas2.Judul + "\nPustaka: " + tugas2.Pustaka, ns);
                         }
                     }
 
@@ -687,22 +687,22 @@ namespace RpsObeGenerator
                     {
                         XmlNodeList contentCells;
                         contentCells = t10RowsList[1].SelectNodes("./w:tc", ns);
-                        if (contentCells.Count >= 1) SetCellText((XmlElement)contentCells[0], t2.Cpmk, ns);
+                        if (contentCells.Count >= 1) SetCellText((XmlElement)contentCells[0], tugas2.Cpmk, ns);
 
                         contentCells = t10RowsList[3].SelectNodes("./w:tc", ns);
-                        if (contentCells.Count >= 1) SetCellText((XmlElement)contentCells[0], t2.Deskripsi, ns);
+                        if (contentCells.Count >= 1) SetCellText((XmlElement)contentCells[0], tugas2.Deskripsi, ns);
 
                         contentCells = t10RowsList[5].SelectNodes("./w:tc", ns);
-                        if (contentCells.Count >= 1) SetCellText((XmlElement)contentCells[0], t2.IndikatorKriteriaBobot, ns);
+                        if (contentCells.Count >= 1) SetCellText((XmlElement)contentCells[0], tugas2.IndikatorKriteriaBobot, ns);
 
                         contentCells = t10RowsList[7].SelectNodes("./w:tc", ns);
-                        if (contentCells.Count >= 1) SetCellText((XmlElement)contentCells[0], t2.JadwalPelaksanaan, ns);
+                        if (contentCells.Count >= 1) SetCellText((XmlElement)contentCells[0], tugas2.JadwalPelaksanaan, ns);
 
                         contentCells = t10RowsList[9].SelectNodes("./w:tc", ns);
-                        if (contentCells.Count >= 1) SetCellText((XmlElement)contentCells[0], t2.LainLain, ns);
+                        if (contentCells.Count >= 1) SetCellText((XmlElement)contentCells[0], tugas2.LainLain, ns);
 
                         contentCells = t10RowsList[11].SelectNodes("./w:tc", ns);
-                        if (contentCells.Count >= 1) SetCellText((XmlElement)contentCells[0], t2.DaftarRujukan, ns);
+                        if (contentCells.Count >= 1) SetCellText((XmlElement)contentCells[0], tugas2.DaftarRujukan, ns);
 
                         // Any rows after index 11 are removed so the spec table ends with the
                         // reference list. The list is queried again after each removal.
@@ -914,14 +914,14 @@ namespace RpsObeGenerator
             if (rps.RubrikList != null)
             {
                 // The category match is exact and case-sensitive, so "uts" does not match.
-                List<RubrikItem> rubrikListUMS = rps.RubrikList.FindAll(x => x.Kategori == "UTS" || x.Kategori == "UAS");
-                if (rubrikListUMS.Count > 0)
+                List<RubrikItem> rubrikListUtsUas = rps.RubrikList.FindAll(x => x.Kategori == "UTS" || x.Kategori == "UAS");
+                if (rubrikListUtsUas.Count > 0)
                 {
                     XmlElement heading = CreateHeadingParagraph(doc, "RUBRIK PENILAIAN CPMK UTS & UAS", ns);
                     XmlElement newTbl = (XmlElement)tbl1.CloneNode(true);
                     StandardizeRubrikTableWidths(newTbl, ns);
 
-                    PopulateRubrikTable(newTbl, rubrikListUMS, ns);
+                    PopulateRubrikTable(newTbl, rubrikListUtsUas, ns);
 
                     if (lastNode.ParentNode != null)
                     {
