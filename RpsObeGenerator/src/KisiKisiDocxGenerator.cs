@@ -152,12 +152,12 @@ namespace RpsObeGenerator
 
             // 1. Header Paragraphs (Official Documentation Standards)
             string headerMinistry = isEnglish ? "MINISTRY OF HIGHER EDUCATION, RESEARCH, AND INNOVATION" : "KEMENTERIAN PENDIDIKAN, KEBUDAYAAN, RISET, DAN TEKNOLOGI";
-            string headerUniv = isEnglish ? "FACULTY / STUDY PROGRAM OF " + (naskah.ProgramStudi ?? "GENERAL STUDIES").ToUpper() : "FAKULTAS / PROGRAM STUDI " + (naskah.ProgramStudi ?? "UMUM").ToUpper();
+            string headerProdi = isEnglish ? "FACULTY / STUDY PROGRAM OF " + (naskah.ProgramStudi ?? "GENERAL STUDIES").ToUpper() : "FAKULTAS / PROGRAM STUDI " + (naskah.ProgramStudi ?? "UMUM").ToUpper();
             string kisikisiTitle = isEnglish ? "ASSESSMENT BLUEPRINT & TEST SPECIFICATION MATRIX (OBE): " + (naskah.JenisAsesmen ?? "EXAMINATION").ToUpper() : "KISI-KISI PENULISAN SOAL EVALUASI PEMBELAJARAN (OBE): " + (naskah.JenisAsesmen ?? "ASESMEN").ToUpper();
             string kisikisiSubtitle = isEnglish ? "ACADEMIC YEAR 2026/2027   |   SEMESTER " + (naskah.Semester ?? "-") : "TAHUN AKADEMIK 2026/2027   |   SEMESTER " + (naskah.Semester ?? "-");
 
             body.AppendChild(CreateParagraph(doc, headerMinistry, 10, true, "center", 20, 20, ns));
-            body.AppendChild(CreateParagraph(doc, headerUniv, 11, true, "center", 20, 30, ns));
+            body.AppendChild(CreateParagraph(doc, headerProdi, 11, true, "center", 20, 30, ns));
             body.AppendChild(CreateParagraph(doc, kisikisiTitle, 12.5, true, "center", 30, 30, ns));
             body.AppendChild(CreateParagraphWithBorder(doc, kisikisiSubtitle, 9.5, false, "center", 20, 140, "1B365D", ns));
 
@@ -258,8 +258,8 @@ namespace RpsObeGenerator
             body.AppendChild(CreateParagraph(doc, "", 10, false, "left", 80, 80, ns));
 
             // 5. Sign-Off Validation Table
-            string authorTitle = isEnglish ? "III. ASSESSMENT VALIDATION & QUALITY ASSURANCE SIGN-OFF" : "III. PENGESAHAN DAN VALIDASI MUTU KISI-KISI ASESMEN";
-            body.AppendChild(CreateParagraph(doc, authorTitle, 10.5, true, "left", 80, 40, ns));
+            string signOffTitle = isEnglish ? "III. ASSESSMENT VALIDATION & QUALITY ASSURANCE SIGN-OFF" : "III. PENGESAHAN DAN VALIDASI MUTU KISI-KISI ASESMEN";
+            body.AppendChild(CreateParagraph(doc, signOffTitle, 10.5, true, "left", 80, 40, ns));
 
             XmlElement signTable = CreateTable(doc, ns);
             string[] signHeaders = isEnglish ? new string[] { "Course Lecturer / Author", "Head of Subject Cluster (KBK)", "Head of Study Program (Kaprodi)" } : new string[] { "Dosen Pengampu / Penyusun", "Koordinator Rumpun Ilmu (KBK)", "Ketua Program Studi" };
