@@ -67,8 +67,8 @@ namespace RpsObeGenerator
                 foreach (List<string> row in table)
                 {
                     Dictionary<string, int> h = HeaderOf(row);
-                    string k = h.ContainsKey("kodecpmk") ? "cpmk" : h.ContainsKey("kodecpl") ? "cpl" : (h.ContainsKey("kodemk") || h.ContainsKey("namamk")) ? "mk" : null;
-                    if (k != null) { kind = k; cols = h; continue; }
+                    string headerKind = h.ContainsKey("kodecpmk") ? "cpmk" : h.ContainsKey("kodecpl") ? "cpl" : (h.ContainsKey("kodemk") || h.ContainsKey("namamk")) ? "mk" : null;
+                    if (headerKind != null) { kind = headerKind; cols = h; continue; }
                     if (kind == "mk" && (Get(row, cols, "kodemk") + Get(row, cols, "namamk")).Length > 0)
                     {
                         MkImportItem mk = new MkImportItem
