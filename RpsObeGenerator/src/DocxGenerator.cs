@@ -631,7 +631,7 @@ namespace RpsObeGenerator
         {
             if (rps.TugasList == null || rps.TugasList.Count == 0) return;
 
-            // Tugas 1 is in Table 8 (Index 8)
+            // Tugas 1 is in Table 9 (Index 8)
             if (tables.Count < 9) return;
             PopulateSingleTugasTable((XmlElement)tables[8], rps.TugasList[0], 1, rps, ns);
 
@@ -647,7 +647,7 @@ namespace RpsObeGenerator
             }
             else
             {
-                // Tugas 2 is in Table 9 (Index 9)
+                // Tugas 2 is in Table 10 (Index 9)
                 if (tables.Count >= 11 && rps.TugasList.Count >= 2)
                 {
                     TugasItem tugas2 = rps.TugasList[1];
