@@ -817,17 +817,17 @@ namespace RpsObeGenerator
                 {
                     for (int j = 0; j < s.ButirPertanyaan.Count; j++)
                     {
-                        string ptanyaan = s.ButirPertanyaan[j];
-                        if (string.IsNullOrEmpty(ptanyaan)) continue;
+                        string pertanyaan = s.ButirPertanyaan[j];
+                        if (string.IsNullOrEmpty(pertanyaan)) continue;
 
                         string prefix = (j + 1) + ". ";
                         // Abaikan prefix jika soal uraian studi kasus sudah memiliki angka (misal: "1. ")
-                        if (System.Text.RegularExpressions.Regex.IsMatch(ptanyaan.TrimStart(), @"^\d+\.\s*"))
+                        if (System.Text.RegularExpressions.Regex.IsMatch(pertanyaan.TrimStart(), @"^\d+\.\s*"))
                         {
                             prefix = "";
                         }
 
-                        string fulltxt = prefix + ptanyaan;
+                        string fulltxt = prefix + pertanyaan;
                         string[] lines = fulltxt.Split(new[] { "\r\n", "\n" }, StringSplitOptions.None);
 
                         for (int k = 0; k < lines.Length; k++)
@@ -1014,9 +1014,9 @@ namespace RpsObeGenerator
             rFonts.SetAttribute("hAnsi", mainNs, "Times New Roman");
             rPr.AppendChild(rFonts);
 
-            XmlElement bOld = doc.CreateElement("w", "b", mainNs);
-            bOld.SetAttribute("val", mainNs, "1");
-            rPr.AppendChild(bOld);
+            XmlElement bold = doc.CreateElement("w", "b", mainNs);
+            bold.SetAttribute("val", mainNs, "1");
+            rPr.AppendChild(bold);
 
             XmlElement bCs = doc.CreateElement("w", "bCs", mainNs);
             bCs.SetAttribute("val", mainNs, "1");
@@ -1095,9 +1095,9 @@ namespace RpsObeGenerator
             rFonts.SetAttribute("hAnsi", mainNs, "Times New Roman");
             rPr.AppendChild(rFonts);
 
-            XmlElement i = doc.CreateElement("w", "i", mainNs);
-            i.SetAttribute("val", mainNs, "1");
-            rPr.AppendChild(i);
+            XmlElement italic = doc.CreateElement("w", "i", mainNs);
+            italic.SetAttribute("val", mainNs, "1");
+            rPr.AppendChild(italic);
 
             XmlElement sz = doc.CreateElement("w", "sz", mainNs);
             sz.SetAttribute("val", mainNs, "21"); // 10.5 pt
@@ -1406,7 +1406,7 @@ namespace RpsObeGenerator
             rPr.AppendChild(sz);
             r.AppendChild(rPr);
 
-            XmlElement t = docCreateText(p.OwnerDocument, text, mainNs);
+            XmlElement t = CreateTextElement(p.OwnerDocument, text, mainNs);
             r.AppendChild(t);
             p.AppendChild(r);
         }
@@ -1415,16 +1415,16 @@ namespace RpsObeGenerator
         /// Points every reference to the style ids 5 and 6 at the names GenerateDocx gives those
         /// styles in styles.xml; returns whether any reference was changed.
         /// </summary>
-        private static bool RemapStyleRefs(XmlDocument d, XmlNamespaceManager ns)
+        private static bool RemapStyleRefs(XmlDocument doc, XmlNamespaceManager ns)
         {
-            string w = ns.LookupNamespace("w");
-            XmlNodeList refs = d.SelectNodes("//*[(self::w:pStyle or self::w:rStyle or self::w:tblStyle or self::w:basedOn or self::w:next or self::w:link) and (@w:val='5' or @w:val='6')]", ns);
+            string mainNs = ns.LookupNamespace("w");
+            XmlNodeList refs = doc.SelectNodes("//*[(self::w:pStyle or self::w:rStyle or self::w:tblStyle or self::w:basedOn or self::w:next or self::w:link) and (@w:val='5' or @w:val='6')]", ns);
             foreach (XmlElement r in refs)
-                r.SetAttribute("val", w, r.GetAttribute("val", w) == "5" ? "TableCpmkMatrix" : "TableExamHeader");
+                r.SetAttribute("val", mainNs, r.GetAttribute("val", mainNs) == "5" ? "TableCpmkMatrix" : "TableExamHeader");
             return refs.Count > 0;
         }
 
-        private static XmlElement docCreateText(XmlDocument doc, string text, string wNs)
+        private static XmlElement CreateTextElement(XmlDocument doc, string text, string wNs)
         {
             XmlElement t = doc.CreateElement("w", "t", wNs);
             t.SetAttribute("xml:space", "preserve");
