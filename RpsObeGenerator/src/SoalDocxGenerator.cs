@@ -512,8 +512,8 @@ namespace RpsObeGenerator
                 }
 
                 // Spacer para
-                XmlElement spacerPara2 = CreateStandardParagraph(doc, "", false, 80, ns);
-                body.InsertBefore(spacerPara2, paraPetunjuk);
+                XmlElement spacerPara = CreateStandardParagraph(doc, "", false, 80, ns);
+                body.InsertBefore(spacerPara, paraPetunjuk);
             }
 
             // C. Tambah Petunjuk Pengerjaan dari DB di bawah "GENERAL INSTRUCTIONS"
