@@ -264,12 +264,12 @@ namespace RpsObeGenerator
             foreach (KisiKisiItem item in items)
             {
                 totalWeight += item.BobotPoin;
-                string b = (item.LevelBloom ?? "").ToUpper();
+                string bloom = (item.LevelBloom ?? "").ToUpper();
                 // Bucketing is by substring and checked in order: "C1"/"C2" win over "C3"/"C4", so
                 // "C2-C5" counts as basic. Any level without C1–C4, including null, empty or
                 // unrecognised text, falls into HOTS.
-                if (b.Contains("C1") || b.Contains("C2")) lowWeight += item.BobotPoin;
-                else if (b.Contains("C3") || b.Contains("C4")) midWeight += item.BobotPoin;
+                if (bloom.Contains("C1") || bloom.Contains("C2")) lowWeight += item.BobotPoin;
+                else if (bloom.Contains("C3") || bloom.Contains("C4")) midWeight += item.BobotPoin;
                 else hotsWeight += item.BobotPoin;
 
                 // Argument order must match the column order added in InitializeComponent, since
