@@ -20,25 +20,25 @@ namespace RpsObeGenerator
         private static void BuildDomainStudiKasus(NaskahSoalData naskah, AcademicDomain domain, RpsData rps, bool isEnglish)
         {
             var sk = naskah.StudiKasus;
-            string s1 = naskah.NamaMK;
+            string namaMk = naskah.NamaMK;
 
             switch (domain)
             {
                 case AcademicDomain.LiteratureLanguage:
                     // Only this branch guards against a null course name. The other branches call
-                    // s1.ToUpper() or concatenate s1 directly, so a null NamaMK throws there in
+                    // namaMk.ToUpper() or concatenate namaMk directly, so a null NamaMK throws there in
                     // the test-prep branch and in the Informatics and default cases. An empty name
                     // yields titles that end in a bare "IN " or "PADA ".
-                    string s1Lower = (s1 ?? "").ToLower();
+                    string namaMkLower = (namaMk ?? "").ToLower();
                     // The keyword patterns are plain substring alternations without word
                     // boundaries, so "writing" also matches inside longer words, and "drama"
                     // matches any name containing it. ToLower uses the current culture, which can
                     // change how some letters fold before matching.
-                    bool isCreative = System.Text.RegularExpressions.Regex.IsMatch(s1Lower, @"(creative writing|writing|penulisan kreatif|sastra|literature|puisi|prosa|cerpen|fiksi|drama|skenario)");
-                    bool isAcademic = System.Text.RegularExpressions.Regex.IsMatch(s1Lower, @"(grammar|tata bahasa|linguistik|linguistics|sintaksis|syntax|fonologi|morfologi|semantik|pragmatik|translation|penerjemahan)");
+                    bool isCreative = System.Text.RegularExpressions.Regex.IsMatch(namaMkLower, @"(creative writing|writing|penulisan kreatif|sastra|literature|puisi|prosa|cerpen|fiksi|drama|skenario)");
+                    bool isAcademic = System.Text.RegularExpressions.Regex.IsMatch(namaMkLower, @"(grammar|tata bahasa|linguistik|linguistics|sintaksis|syntax|fonologi|morfologi|semantik|pragmatik|translation|penerjemahan)");
                     // The short keyword "ept" matches only as a whole word, so words such as
                     // "concept" do not route a course to the test-prep scenario.
-                    bool isTest = System.Text.RegularExpressions.Regex.IsMatch(s1Lower, @"(toefl|ielts|toeic|proficiency|kemahiran|\bept\b|duolingo|structure|vocabulary)");
+                    bool isTest = System.Text.RegularExpressions.Regex.IsMatch(namaMkLower, @"(toefl|ielts|toeic|proficiency|kemahiran|\bept\b|duolingo|structure|vocabulary)");
                     // The order of the checks sets the priority. A name matching both the test and
                     // creative patterns, or test and grammar, gets the test-prep scenario;
                     // creative beats grammar. For example, "Writing for TOEFL" matches isTest and
@@ -52,10 +52,10 @@ namespace RpsObeGenerator
                         if (isEnglish)
                         {
                             // Unlike the creative and grammar titles, this title embeds the
-                            // upper-cased course name, so s1 must be non-null here even though
-                            // s1Lower tolerated null.
-                            sk.Judul = "CASE STUDY: STANDARDIZED ENGLISH PROFICIENCY DIAGNOSTIC AUDIT AND SYNTACTIC ERROR ANALYSIS IN " + s1.ToUpper();
-                            sk.Narasi = "A university language testing center conducted a comprehensive diagnostic evaluation of undergraduate candidates preparing for standardized English proficiency testing (TOEFL / IELTS / TOEIC) in " + s1 + ". The diagnostic assessment evaluated core linguistic proficiencies: Section 1 Listening Comprehension (academic dialogue inferences and lecture note-taking), Section 2 Structure and Written Expression (syntactic inversion, reduced clauses, parallel structures, and agreement), and Section 3 Reading Comprehension (inference, vocabulary in context, and rhetorical structure). The analytical report identified high error frequencies in advanced syntactic sentence completion, error identification, and contextual lexis. As an academic language specialist in " + s1 + ", you are required to analyze the diagnostic error inventory and benchmark tables below, diagnose grammatical and structural fallacies, and formulate standardized testing solutions.";
+                            // upper-cased course name, so namaMk must be non-null here even though
+                            // namaMkLower tolerated null.
+                            sk.Judul = "CASE STUDY: STANDARDIZED ENGLISH PROFICIENCY DIAGNOSTIC AUDIT AND SYNTACTIC ERROR ANALYSIS IN " + namaMk.ToUpper();
+                            sk.Narasi = "A university language testing center conducted a comprehensive diagnostic evaluation of undergraduate candidates preparing for standardized English proficiency testing (TOEFL / IELTS / TOEIC) in " + namaMk + ". The diagnostic assessment evaluated core linguistic proficiencies: Section 1 Listening Comprehension (academic dialogue inferences and lecture note-taking), Section 2 Structure and Written Expression (syntactic inversion, reduced clauses, parallel structures, and agreement), and Section 3 Reading Comprehension (inference, vocabulary in context, and rhetorical structure). The analytical report identified high error frequencies in advanced syntactic sentence completion, error identification, and contextual lexis. As an academic language specialist in " + namaMk + ", you are required to analyze the diagnostic error inventory and benchmark tables below, diagnose grammatical and structural fallacies, and formulate standardized testing solutions.";
 
                             sk.Tabel1Judul = "A. Diagnostic Error Distribution in Structure and Written Expression";
                             // Table 1 rows have three cells (area, observed rate, consequence),
@@ -86,8 +86,8 @@ namespace RpsObeGenerator
                         }
                         else
                         {
-                            sk.Judul = "STUDI KASUS: AUDIT DIAGNOSTIK KEMAHIRAN BAHASA INGGRIS STANDAR DAN ANALISIS KESALAHAN PADA " + s1.ToUpper();
-                            sk.Narasi = "Pusat layanan bahasa universitas menyelenggarakan evaluasi diagnostik kemahiran bahasa Inggris standar (TOEFL/IELTS/TOEIC) bagi mahasiswa pada mata kuliah " + s1 + ". Evaluasi mengukur tiga kompetensi utama: Listening Comprehension (pemahaman dialog dan kuliah akademik), Structure & Written Expression (ketepatan sintaksis, inversi, klausa elipsis, dan keselarasan gramatikal), serta Reading Comprehension (penarikan inferensi, analisis kosakata kontekstual, dan struktur wacana). Hasil audit diagnostik menunjukkan tingkat kesalahan signifikan pada butir soal penyelesaian kalimat (sentence completion) dan identifikasi kesalahan tata bahasa (error identification). Sebagai pengajar dan pakar evaluasi kebahasaan pada " + s1 + ", Anda diminta menelaah data profil kesalahan dan tolok ukur mutu di bawah ini, mendiagnosis akar kendala kebahasaan, serta merumuskan strategi penguasaan materi yang efektif.";
+                            sk.Judul = "STUDI KASUS: AUDIT DIAGNOSTIK KEMAHIRAN BAHASA INGGRIS STANDAR DAN ANALISIS KESALAHAN PADA " + namaMk.ToUpper();
+                            sk.Narasi = "Pusat layanan bahasa universitas menyelenggarakan evaluasi diagnostik kemahiran bahasa Inggris standar (TOEFL/IELTS/TOEIC) bagi mahasiswa pada mata kuliah " + namaMk + ". Evaluasi mengukur tiga kompetensi utama: Listening Comprehension (pemahaman dialog dan kuliah akademik), Structure & Written Expression (ketepatan sintaksis, inversi, klausa elipsis, dan keselarasan gramatikal), serta Reading Comprehension (penarikan inferensi, analisis kosakata kontekstual, dan struktur wacana). Hasil audit diagnostik menunjukkan tingkat kesalahan signifikan pada butir soal penyelesaian kalimat (sentence completion) dan identifikasi kesalahan tata bahasa (error identification). Sebagai pengajar dan pakar evaluasi kebahasaan pada " + namaMk + ", Anda diminta menelaah data profil kesalahan dan tolok ukur mutu di bawah ini, mendiagnosis akar kendala kebahasaan, serta merumuskan strategi penguasaan materi yang efektif.";
 
                             sk.Tabel1Judul = "A. Distribusi Kesalahan pada Sesi Structure and Written Expression";
                             // The Indonesian row quotes 'Hardly' where the English one quotes
@@ -112,9 +112,9 @@ namespace RpsObeGenerator
                         if (isEnglish)
                         {
                             // The creative and grammar titles are fixed and do not include the
-                            // course name; s1 appears only in the narrative.
+                            // course name; namaMk appears only in the narrative.
                             sk.Judul = "CASE STUDY: NARRATIVE ARCHITECTURE EVALUATION AND LITERARY CRAFT AUDIT IN CONTEMPORARY PUBLISHING";
-                            sk.Narasi = "A prestigious literary press and creative studio, 'Pustaka Lontar Mandiri', is curating manuscript submissions for an anthology of contemporary short fiction and poetry. During the developmental editing phase, the curatorial committee identified recurring technical craft deficiencies in emerging writers' submissions: heavy reliance on summary exposition (telling) rather than dramatic scene development (showing), point-of-view instability (head-hopping), and a critical deficit of sensory imagery and layered subtext in character dialogue. As a literary analyst and developmental editor specializing in " + s1 + ", you are tasked with deconstructing the draft excerpt and audit tables below, diagnosing structural flaws, and designing substantive revisions to elevate the manuscript to professional publication standards.";
+                            sk.Narasi = "A prestigious literary press and creative studio, 'Pustaka Lontar Mandiri', is curating manuscript submissions for an anthology of contemporary short fiction and poetry. During the developmental editing phase, the curatorial committee identified recurring technical craft deficiencies in emerging writers' submissions: heavy reliance on summary exposition (telling) rather than dramatic scene development (showing), point-of-view instability (head-hopping), and a critical deficit of sensory imagery and layered subtext in character dialogue. As a literary analyst and developmental editor specializing in " + namaMk + ", you are tasked with deconstructing the draft excerpt and audit tables below, diagnosing structural flaws, and designing substantive revisions to elevate the manuscript to professional publication standards.";
 
                             sk.Tabel1Judul = "A. Narrative Structural Deficiencies in Initial Draft";
                             sk.Tabel1Rows.Add(new string[] { "Plot Architecture & Exposition", "Excessive backstory exposition at the opening of act one", "Narrative momentum stalls; core inciting incident is severely delayed" });
@@ -140,7 +140,7 @@ namespace RpsObeGenerator
                         else
                         {
                             sk.Judul = "STUDI KASUS: ANALISIS STRUKTUR NARATIF DAN PENGEMBANGAN KARYA SASTRA PADA PENERBITAN KREATIF";
-                            sk.Narasi = "Rumah penerbitan sastra dan studio kreatif 'Pustaka Lontar Mandiri' sedang mengkurasi draf naskah antologi cerpen dan puisi bertema dinamika sosial kontemporer. Dalam proses peninjauan awal (developmental editing), tim kurator menemukan bahwa naskah karya penulis mula masih mengalami kendala teknis: dominasi paparan langsung (telling) dibanding adegan dramatik (showing), ketidakkonsistenan sudut pandang pencerita (point of view), serta minimnya kekuatan citraan sensorik dan subteks dalam dialog antartokoh. Sebagai analis sastra dan penyunting naskah berbasis " + s1 + ", Anda diminta menelaah data naskah di bawah ini, mengidentifikasi kelemahan struktur karya, serta merumuskan strategi revisi substantif agar naskah layak terbit dan memiliki daya resonansi estetik tinggi.";
+                            sk.Narasi = "Rumah penerbitan sastra dan studio kreatif 'Pustaka Lontar Mandiri' sedang mengkurasi draf naskah antologi cerpen dan puisi bertema dinamika sosial kontemporer. Dalam proses peninjauan awal (developmental editing), tim kurator menemukan bahwa naskah karya penulis mula masih mengalami kendala teknis: dominasi paparan langsung (telling) dibanding adegan dramatik (showing), ketidakkonsistenan sudut pandang pencerita (point of view), serta minimnya kekuatan citraan sensorik dan subteks dalam dialog antartokoh. Sebagai analis sastra dan penyunting naskah berbasis " + namaMk + ", Anda diminta menelaah data naskah di bawah ini, mengidentifikasi kelemahan struktur karya, serta merumuskan strategi revisi substantif agar naskah layak terbit dan memiliki daya resonansi estetik tinggi.";
 
                             sk.Tabel1Judul = "A. Identifikasi Kendala Struktur Naratif Draf Naskah Awal";
                             sk.Tabel1Rows.Add(new string[] { "Struktur Alur & Eksposisi", "Pemaparan latar belakang tokoh terlalu panjang di awal babak", "Pacing cerita melambat, konflik utama terlambat muncul (inciting incident tertunda)" });
@@ -165,7 +165,7 @@ namespace RpsObeGenerator
                         if (isEnglish)
                         {
                             sk.Judul = "CASE STUDY: GRAMMATICAL FEASIBILITY, LINGUISTIC VARIATION, AND TEXTUAL ACCURACY IN PROFESSIONAL ACADEMIC COMMUNICATION";
-                            sk.Narasi = "An international communication board and professional language bureau is conducting a comprehensive audit of formal documents, scholarly publications, and corporate communications in " + s1 + ". The audit panel discovered register inconsistencies, syntactic complexity errors, grammatical discord, and pragmatic misalignments across contextual communicative situations. As a language analyst and structural grammar specialist in " + s1 + ", you are requested to examine the text structures below, identify grammatical errors, and design standard, accurate linguistic remediations.";
+                            sk.Narasi = "An international communication board and professional language bureau is conducting a comprehensive audit of formal documents, scholarly publications, and corporate communications in " + namaMk + ". The audit panel discovered register inconsistencies, syntactic complexity errors, grammatical discord, and pragmatic misalignments across contextual communicative situations. As a language analyst and structural grammar specialist in " + namaMk + ", you are requested to examine the text structures below, identify grammatical errors, and design standard, accurate linguistic remediations.";
 
                             // The grammar scenario has three rows in Table 3 where the creative
                             // scenario has four. Consumers should not assume a fixed row count per
@@ -189,7 +189,7 @@ namespace RpsObeGenerator
                         else
                         {
                             sk.Judul = "STUDI KASUS: ANALISIS KELAYAKAN TATA BAHASA, VARIASI LINGUISTIK, DAN AKURASI TEKSTUAL DALAM KOMUNIKASI PROFESIONAL";
-                            sk.Narasi = "Sebuah badan komunikasi internasional dan biro bahasa profesional sedang melakukan penelaahan terhadap dokumen resmi, publikasi internasional, dan komunikasi korporat berbasis " + s1 + ". Dalam proses kurasi, tim penelaah menemukan variasi register bahasa, kompleksitas sintaksis, inkonsistensi kaidah tata bahasa, serta pergeseran makna pragmatis antarkonteks. Sebagai analis kebahasaan dan pakar tata bahasa berbasis " + s1 + ", Anda diminta menelaah struktur teks pada data di bawah ini, mengidentifikasi ketidaksesuaian gramatikal, serta merumuskan formulasi perbaikan yang baku, akurat, dan berterima.";
+                            sk.Narasi = "Sebuah badan komunikasi internasional dan biro bahasa profesional sedang melakukan penelaahan terhadap dokumen resmi, publikasi internasional, dan komunikasi korporat berbasis " + namaMk + ". Dalam proses kurasi, tim penelaah menemukan variasi register bahasa, kompleksitas sintaksis, inkonsistensi kaidah tata bahasa, serta pergeseran makna pragmatis antarkonteks. Sebagai analis kebahasaan dan pakar tata bahasa berbasis " + namaMk + ", Anda diminta menelaah struktur teks pada data di bawah ini, mengidentifikasi ketidaksesuaian gramatikal, serta merumuskan formulasi perbaikan yang baku, akurat, dan berterima.";
 
                             sk.Tabel1Judul = "A. Identifikasi Kendala Struktur Gramatikal dan Kaidah Sintaksis Dokumen";
                             sk.Tabel1Rows.Add(new string[] { "Struktur Klausa & Tenses", "Inkonsistensi subject-verb agreement dan pergeseran tenses antarkalimat", "Mengaburkan alur logika dan linimasa peristiwa dalam narasi resmi" });
@@ -215,7 +215,7 @@ namespace RpsObeGenerator
                 // string and does not throw, unlike the ToUpper calls in other branches.
                 case AcademicDomain.BusinessEconomics:
                     sk.Judul = "STUDI KASUS: EVALUASI KINERJA OPERASIONAL DAN STRATEGI PERTUMBUHAN BISNIS PADA PT NUSANTARA JAYA";
-                    sk.Narasi = "PT Nusantara Jaya merupakan perusahaan yang bergerak di bidang penyediaan produk konsumsi dan distribusi ritel. Dalam dua tahun terakhir, perusahaan menghadapi penurunan margin profitabilitas sebesar 14%, diiringi dengan peningkatan beban operasional serta tingginya perputaran persediaan (inventory turnover period) yang melebihi standar industri. Manajemen dituntut melakukan audit internal komprehensif, mengevaluasi efisiensi biaya, serta merumuskan strategi bersaing yang relevan dengan dinamika pasar. Sebagai konsultan di bidang " + s1 + ", Anda diminta menganalisis parameter keuangan dan operasional perusahaan guna menyusun rekomendasi keputusan strategis.";
+                    sk.Narasi = "PT Nusantara Jaya merupakan perusahaan yang bergerak di bidang penyediaan produk konsumsi dan distribusi ritel. Dalam dua tahun terakhir, perusahaan menghadapi penurunan margin profitabilitas sebesar 14%, diiringi dengan peningkatan beban operasional serta tingginya perputaran persediaan (inventory turnover period) yang melebihi standar industri. Manajemen dituntut melakukan audit internal komprehensif, mengevaluasi efisiensi biaya, serta merumuskan strategi bersaing yang relevan dengan dinamika pasar. Sebagai konsultan di bidang " + namaMk + ", Anda diminta menganalisis parameter keuangan dan operasional perusahaan guna menyusun rekomendasi keputusan strategis.";
 
                     sk.Tabel1Judul = "A. Data Ringkasan Indikator Keuangan dan Operasional Perusahaan";
                     sk.Tabel1Rows.Add(new string[] { "Pendapatan Usaha (Revenue)", "Rp 12.500.000.000", "Mengalami pertumbuhan stagnan 1,8% Year-on-Year" });
@@ -236,7 +236,7 @@ namespace RpsObeGenerator
 
                 case AcademicDomain.LawSocial:
                     sk.Judul = "STUDI KASUS: ANALISIS YURIDIS NORMATIF DAN PENYELESAIAN SENGKETA HUKUM KONTRAKTUAL";
-                    sk.Narasi = "Sebuah sengketa perdata timbul antara pihak penyedia jasa pengadaan 'PT Sarana Prima' dengan pihak pengguna anggaran terkait klausula pelaksanaan perjanjian kerja sama. Pihak penyedia dituduh melakukan wanprestasi atas keterlambatan penyelesaian tahapan proyek selama 45 hari kerja kalender. Namun, penyedia mengajukan keberatan bahwa keterlambatan tersebut dipicu oleh force majeure serta perubahan spesifikasi teknis sepihak oleh pengguna anggaran. Berdasarkan prinsip-prinsip keilmuan dalam " + s1 + ", Anda diminta melakukan telaah yuridis normatif, memetakan hak dan kewajiban hukum para pihak, serta merumuskan pertimbangan hukum dan opsi resolusi sengketa yang berkekuatan hukum tetap.";
+                    sk.Narasi = "Sebuah sengketa perdata timbul antara pihak penyedia jasa pengadaan 'PT Sarana Prima' dengan pihak pengguna anggaran terkait klausula pelaksanaan perjanjian kerja sama. Pihak penyedia dituduh melakukan wanprestasi atas keterlambatan penyelesaian tahapan proyek selama 45 hari kerja kalender. Namun, penyedia mengajukan keberatan bahwa keterlambatan tersebut dipicu oleh force majeure serta perubahan spesifikasi teknis sepihak oleh pengguna anggaran. Berdasarkan prinsip-prinsip keilmuan dalam " + namaMk + ", Anda diminta melakukan telaah yuridis normatif, memetakan hak dan kewajiban hukum para pihak, serta merumuskan pertimbangan hukum dan opsi resolusi sengketa yang berkekuatan hukum tetap.";
 
                     sk.Tabel1Judul = "A. Fakta Peristiwa dan Klausula Perjanjian Kerja Sama";
                     // The figures in this row agree with each other: 180 plus 45 days of delay
@@ -259,7 +259,7 @@ namespace RpsObeGenerator
 
                 case AcademicDomain.Education:
                     sk.Judul = "STUDI KASUS: PERANCANGAN DESAIN PEMBELAJARAN DIFERENSIASI DAN ASESMEN OUTCOME-BASED";
-                    sk.Narasi = "Satuan pendidikan menengah kejuruan sedang mengimplementasikan kurikulum berbasis luaran capaian pembelajaran. Hasil evaluasi diagnostik awal menunjukkan heterogenitas kompetensi dasar peserta didik yang sangat tajam, di mana 40% peserta didik mengalami hambatan literasi analitis, sementara 30% lainnya membutuhkan pengayaan tingkat lanjut. Guru mata pelajaran dituntut merancang skenario pembelajaran berdiferensiasi (proses, konten, dan produk) serta instrumen penilaian autentik. Dalam konteks mata kuliah " + s1 + ", Anda diminta menelaah data profil belajar siswa di bawah ini, merumuskan tujuan pembelajaran spesifik (ABCD), serta merancang rubrik asesmen berbasis unjuk kerja.";
+                    sk.Narasi = "Satuan pendidikan menengah kejuruan sedang mengimplementasikan kurikulum berbasis luaran capaian pembelajaran. Hasil evaluasi diagnostik awal menunjukkan heterogenitas kompetensi dasar peserta didik yang sangat tajam, di mana 40% peserta didik mengalami hambatan literasi analitis, sementara 30% lainnya membutuhkan pengayaan tingkat lanjut. Guru mata pelajaran dituntut merancang skenario pembelajaran berdiferensiasi (proses, konten, dan produk) serta instrumen penilaian autentik. Dalam konteks mata kuliah " + namaMk + ", Anda diminta menelaah data profil belajar siswa di bawah ini, merumuskan tujuan pembelajaran spesifik (ABCD), serta merancang rubrik asesmen berbasis unjuk kerja.";
 
                     sk.Tabel1Judul = "A. Profil Diagnostik Kesiapan Belajar dan Gaya Belajar Siswa";
                     // The three group shares are 40%, 30% and 30%, which add up to 100%. They
@@ -283,10 +283,10 @@ namespace RpsObeGenerator
                     break;
 
                 case AcademicDomain.Informatics:
-                    // This title and the default title call ToUpper on s1, so both throw when
+                    // This title and the default title call ToUpper on namaMk, so both throw when
                     // NamaMK is null.
-                    sk.Judul = "STUDI KASUS: REKAYASA ARSITEKTUR SISTEM DAN TRANSFORMASI DIGITAL PADA IMPLEMENTASI " + s1.ToUpper();
-                    sk.Narasi = "Sebuah organisasi enterprise dan penyedia platform teknologi modern sedang melakukan rekayasa dan penguatan sistem berbasis " + s1 + ". Dalam proses operasional harian, tim rekayasa menemukan tantangan terkait skalabilitas, keandalan arsitektur data, latensi pemrosesan, dan jaminan integritas informasi. Manajemen memutuskan untuk mengimplementasikan solusi rekayasa modern yang menghubungkan infrastruktur komputasi lokal, server basis data, dan sinkronisasi layanan terdistribusi. Sebagai analis sistem dan rekayasawan perangkat lunak dalam lingkup " + s1 + ", Anda diminta menganalisis rancangan sistem, alur pemrosesan data, validasi logika, serta efisiensi pemodelan solusi yang diterapkan.";
+                    sk.Judul = "STUDI KASUS: REKAYASA ARSITEKTUR SISTEM DAN TRANSFORMASI DIGITAL PADA IMPLEMENTASI " + namaMk.ToUpper();
+                    sk.Narasi = "Sebuah organisasi enterprise dan penyedia platform teknologi modern sedang melakukan rekayasa dan penguatan sistem berbasis " + namaMk + ". Dalam proses operasional harian, tim rekayasa menemukan tantangan terkait skalabilitas, keandalan arsitektur data, latensi pemrosesan, dan jaminan integritas informasi. Manajemen memutuskan untuk mengimplementasikan solusi rekayasa modern yang menghubungkan infrastruktur komputasi lokal, server basis data, dan sinkronisasi layanan terdistribusi. Sebagai analis sistem dan rekayasawan perangkat lunak dalam lingkup " + namaMk + ", Anda diminta menganalisis rancangan sistem, alur pemrosesan data, validasi logika, serta efisiensi pemodelan solusi yang diterapkan.";
 
                     sk.Tabel1Judul = "A. Identifikasi Kendala Kinerja dan Kebutuhan Integrasi Sistem Eksisting";
                     sk.Tabel1Rows.Add(new string[] { "Pemrosesan Layanan & Transaksi", "Proses pengolahan masih terisolasi (siloed)", "Antrean layanan melambat pada beban puncak, rawan inkonsistensi data" });
@@ -308,8 +308,8 @@ namespace RpsObeGenerator
                 // The default case covers every AcademicDomain value not listed above, including
                 // any value added later. Such values get the generic scenario with no error.
                 default:
-                    sk.Judul = "STUDI KASUS: ANALISIS KOMPREHENSIF DAN PEMECAHAN MASALAH PROFESIONAL PADA BIDANG " + s1.ToUpper();
-                    sk.Narasi = "Dalam menghadapi tuntutan standar profesional dan dinamika industri modern, sebuah organisasi dituntut menerapkan metodologi keilmuan yang kokoh dalam lingkup " + s1 + ". Berdasarkan audit kinerja terkini, ditemukan kesenjangan antara target capaian operasional dengan realitas implementasi di lapangan. Kesenjangan tersebut berdampak pada penurunan efektivitas kerja, peningkatan risiko ketidakpastian, dan belum optimalnya utilisasi sumber daya yang tersedia. Sebagai tenaga ahli yang menguasai capaian pembelajaran " + s1 + ", Anda diminta menelaah parameter fakta kasus di bawah ini, mendiagnosis akar permasalahan, serta merancang alternatif solusi terukur yang berbasis bukti empiris dan kaidah teoretis yang sahih.";
+                    sk.Judul = "STUDI KASUS: ANALISIS KOMPREHENSIF DAN PEMECAHAN MASALAH PROFESIONAL PADA BIDANG " + namaMk.ToUpper();
+                    sk.Narasi = "Dalam menghadapi tuntutan standar profesional dan dinamika industri modern, sebuah organisasi dituntut menerapkan metodologi keilmuan yang kokoh dalam lingkup " + namaMk + ". Berdasarkan audit kinerja terkini, ditemukan kesenjangan antara target capaian operasional dengan realitas implementasi di lapangan. Kesenjangan tersebut berdampak pada penurunan efektivitas kerja, peningkatan risiko ketidakpastian, dan belum optimalnya utilisasi sumber daya yang tersedia. Sebagai tenaga ahli yang menguasai capaian pembelajaran " + namaMk + ", Anda diminta menelaah parameter fakta kasus di bawah ini, mendiagnosis akar permasalahan, serta merancang alternatif solusi terukur yang berbasis bukti empiris dan kaidah teoretis yang sahih.";
 
                     sk.Tabel1Judul = "A. Data Fakta Lapangan dan Kondisi Eksisting";
                     sk.Tabel1Rows.Add(new string[] { "Parameter Indikator Kinerja Utama", "Tercapai 68% dari target kuartalan", "Terjadi deviasi signifikan pada fase implementasi teknis" });
