@@ -129,19 +129,19 @@ namespace RpsObeGenerator
             }
 
             // 3. Fallback / Default ke Domain-Aware Local Engine
-            NaskahSoalData local = GenerateWithDomainEngine(
+            NaskahSoalData localResult = GenerateWithDomainEngine(
                 rps, jenisAsesmen, hariTanggal, jamWaktu, sifatUjian,
                 bentukSoal, normalLevel, langStr, jumlahSoal, domain, customStimulus);
 
             // JumlahSoal records the requested count when one was given, otherwise the count
             // actually produced. The local path does not call EnsureRubrikPenskoran here, because
             // every branch of GenerateWithDomainEngine already does.
-            local.JumlahSoal = jumlahSoal > 0 ? jumlahSoal : local.SoalList.Count;
+            localResult.JumlahSoal = jumlahSoal > 0 ? jumlahSoal : localResult.SoalList.Count;
             // The grid is built after the question list is final, because it is derived from the
             // questions.
-            local.KisiKisiList = GenerateKisiKisi(local, rps);
+            localResult.KisiKisiList = GenerateKisiKisi(localResult, rps);
 
-            return local;
+            return localResult;
         }
 
         public static AcademicDomain DetectDomain(RpsData rps)
@@ -541,7 +541,7 @@ namespace RpsObeGenerator
                         ? "Master and apply course learning outcome " + cpmkKode
                         : "Menguasai dan mengaplikasikan capaian pembelajaran " + cpmkKode);
 
-                    SoalItem s = new SoalItem
+                    SoalItem soal = new SoalItem
                     {
                         Nomor = i + 1,
                         IdCpmk = cpmkKode,
@@ -550,8 +550,8 @@ namespace RpsObeGenerator
                         NomorButir = nStart + " – " + nEnd
                     };
 
-                    GenerateDomainSoalContent(s, i, naskah.NamaMK, cpmk, domain, naskah.StudiKasus, numCount, bobot, rps, isUAS, normalLevel, isEng);
-                    naskah.SoalList.Add(s);
+                    GenerateDomainSoalContent(soal, i, naskah.NamaMK, cpmk, domain, naskah.StudiKasus, numCount, bobot, rps, isUAS, normalLevel, isEng);
+                    naskah.SoalList.Add(soal);
                 }
 
                 EnsureRubrikPenskoran(naskah, isEng);
