@@ -282,9 +282,9 @@ namespace RpsObeGenerator
             var match = System.Text.RegularExpressions.Regex.Match(jenis, @"\bTugas\s*(\d+)\b", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
             // Zero, and digit runs too long for an int, fail this check and drop to the substring
             // checks below. "Tugas 0" ends at the default of 1.
-            if (match.Success && int.TryParse(match.Groups[1].Value, out int num) && num > 0)
+            if (match.Success && int.TryParse(match.Groups[1].Value, out int tugasNum) && tugasNum > 0)
             {
-                return num;
+                return tugasNum;
             }
             // fallback matching
             if (jenis.IndexOf("Tugas 1", StringComparison.OrdinalIgnoreCase) >= 0) return 1;
