@@ -2161,21 +2161,21 @@ namespace RpsObeGenerator
                         int counter = 1;
                         foreach (var item in arr)
                         {
-                            var obj = item as Dictionary<string, object>;
-                            if (obj != null)
+                            var tugasJson = item as Dictionary<string, object>;
+                            if (tugasJson != null)
                             {
                                 var t = new TugasItem();
                                 t.Nomor = counter++;
-                                t.Judul = obj.ContainsKey("judul") && obj["judul"] != null ? obj["judul"].ToString().Trim() : "Tugas " + t.Nomor;
+                                t.Judul = tugasJson.ContainsKey("judul") && tugasJson["judul"] != null ? tugasJson["judul"].ToString().Trim() : "Tugas " + t.Nomor;
                                 // Without a cpmk field, task n is linked to "CPMK n", capped at 3.
                                 // counter has already moved one past this task.
-                                t.Cpmk = obj.ContainsKey("cpmk") && obj["cpmk"] != null ? obj["cpmk"].ToString().Trim() : "CPMK " + Math.Min(counter - 1, 3);
-                                t.Pustaka = obj.ContainsKey("pustaka") && obj["pustaka"] != null ? obj["pustaka"].ToString().Trim() : "[U1]";
-                                t.Deskripsi = obj.ContainsKey("deskripsi") && obj["deskripsi"] != null ? obj["deskripsi"].ToString().Trim() : "-";
-                                t.IndikatorKriteriaBobot = obj.ContainsKey("indikator") && obj["indikator"] != null ? obj["indikator"].ToString().Trim() : "Kesesuaian capaian kompetensi. Bobot: " + (t.Nomor == 1 ? "10%" : "15%");
-                                t.JadwalPelaksanaan = obj.ContainsKey("jadwal") && obj["jadwal"] != null ? obj["jadwal"].ToString().Trim() : t.Nomor == 1 ? "Minggu ke-2 s/d ke-4" : t.Nomor == 2 ? "Minggu ke-9 s/d ke-12" : "Minggu ke-13 s/d ke-14";
-                                t.LainLain = obj.ContainsKey("lain") && obj["lain"] != null ? obj["lain"].ToString().Trim() : "Diserahkan melalui LMS sesuai tenggat waktu yang ditentukan.";
-                                t.DaftarRujukan = obj.ContainsKey("rujukan") && obj["rujukan"] != null ? obj["rujukan"].ToString().Trim() : "[U1] dan [P1]";
+                                t.Cpmk = tugasJson.ContainsKey("cpmk") && tugasJson["cpmk"] != null ? tugasJson["cpmk"].ToString().Trim() : "CPMK " + Math.Min(counter - 1, 3);
+                                t.Pustaka = tugasJson.ContainsKey("pustaka") && tugasJson["pustaka"] != null ? tugasJson["pustaka"].ToString().Trim() : "[U1]";
+                                t.Deskripsi = tugasJson.ContainsKey("deskripsi") && tugasJson["deskripsi"] != null ? tugasJson["deskripsi"].ToString().Trim() : "-";
+                                t.IndikatorKriteriaBobot = tugasJson.ContainsKey("indikator") && tugasJson["indikator"] != null ? tugasJson["indikator"].ToString().Trim() : "Kesesuaian capaian kompetensi. Bobot: " + (t.Nomor == 1 ? "10%" : "15%");
+                                t.JadwalPelaksanaan = tugasJson.ContainsKey("jadwal") && tugasJson["jadwal"] != null ? tugasJson["jadwal"].ToString().Trim() : t.Nomor == 1 ? "Minggu ke-2 s/d ke-4" : t.Nomor == 2 ? "Minggu ke-9 s/d ke-12" : "Minggu ke-13 s/d ke-14";
+                                t.LainLain = tugasJson.ContainsKey("lain") && tugasJson["lain"] != null ? tugasJson["lain"].ToString().Trim() : "Diserahkan melalui LMS sesuai tenggat waktu yang ditentukan.";
+                                t.DaftarRujukan = tugasJson.ContainsKey("rujukan") && tugasJson["rujukan"] != null ? tugasJson["rujukan"].ToString().Trim() : "[U1] dan [P1]";
                                 tugasItems.Add(t);
                                 // Stops once the target count is reached, so any extra tasks in
                                 // the reply are ignored.
@@ -2227,8 +2227,8 @@ namespace RpsObeGenerator
                         int counter = 1;
                         foreach (var item in arr)
                         {
-                            var obj = item as Dictionary<string, object>;
-                            if (obj != null)
+                            var rubrikJson = item as Dictionary<string, object>;
+                            if (rubrikJson != null)
                             {
                                 var r = new RubrikItem();
                                 r.Nomor = counter++;
@@ -2236,16 +2236,16 @@ namespace RpsObeGenerator
                                 // kategori, items 1–2 become TUGAS I, 3–4 become TUGAS II, 5
                                 // becomes UTS, and 6 onwards become UAS. This mirrors the order in
                                 // the prompt schema.
-                                r.Kategori = obj.ContainsKey("kategori") && obj["kategori"] != null ? obj["kategori"].ToString().Trim() : counter <= 3 ? "TUGAS I" : counter <= 5 ? "TUGAS II" : counter == 6 ? "UTS" : "UAS";
-                                r.PoinPenilaian = obj.ContainsKey("poin") && obj["poin"] != null ? obj["poin"].ToString().Trim() : "Penguasaan Kriteria Capaian";
-                                r.Cpmk = obj.ContainsKey("cpmk") && obj["cpmk"] != null ? obj["cpmk"].ToString().Trim() : "CPMK 1";
-                                r.SangatKompeten = obj.ContainsKey("sangat_kompeten") && obj["sangat_kompeten"] != null ? obj["sangat_kompeten"].ToString().Trim() : "-";
-                                r.Kompeten = obj.ContainsKey("kompeten") && obj["kompeten"] != null ? obj["kompeten"].ToString().Trim() : "-";
-                                r.CukupKompeten = obj.ContainsKey("cukup") && obj["cukup"] != null ? obj["cukup"].ToString().Trim() : "-";
-                                r.KurangKompeten = obj.ContainsKey("kurang") && obj["kurang"] != null ? obj["kurang"].ToString().Trim() : "-";
-                                r.TidakKompeten = obj.ContainsKey("tidak_kompeten") && obj["tidak_kompeten"] != null ? obj["tidak_kompeten"].ToString().Trim() : "-";
+                                r.Kategori = rubrikJson.ContainsKey("kategori") && rubrikJson["kategori"] != null ? rubrikJson["kategori"].ToString().Trim() : counter <= 3 ? "TUGAS I" : counter <= 5 ? "TUGAS II" : counter == 6 ? "UTS" : "UAS";
+                                r.PoinPenilaian = rubrikJson.ContainsKey("poin") && rubrikJson["poin"] != null ? rubrikJson["poin"].ToString().Trim() : "Penguasaan Kriteria Capaian";
+                                r.Cpmk = rubrikJson.ContainsKey("cpmk") && rubrikJson["cpmk"] != null ? rubrikJson["cpmk"].ToString().Trim() : "CPMK 1";
+                                r.SangatKompeten = rubrikJson.ContainsKey("sangat_kompeten") && rubrikJson["sangat_kompeten"] != null ? rubrikJson["sangat_kompeten"].ToString().Trim() : "-";
+                                r.Kompeten = rubrikJson.ContainsKey("kompeten") && rubrikJson["kompeten"] != null ? rubrikJson["kompeten"].ToString().Trim() : "-";
+                                r.CukupKompeten = rubrikJson.ContainsKey("cukup") && rubrikJson["cukup"] != null ? rubrikJson["cukup"].ToString().Trim() : "-";
+                                r.KurangKompeten = rubrikJson.ContainsKey("kurang") && rubrikJson["kurang"] != null ? rubrikJson["kurang"].ToString().Trim() : "-";
+                                r.TidakKompeten = rubrikJson.ContainsKey("tidak_kompeten") && rubrikJson["tidak_kompeten"] != null ? rubrikJson["tidak_kompeten"].ToString().Trim() : "-";
                                 // A bobot that does not parse as an integer defaults to 50.
-                                if (obj.ContainsKey("bobot") && obj["bobot"] != null && int.TryParse(obj["bobot"].ToString(), out int b)) r.Bobot = b; else r.Bobot = 50;
+                                if (rubrikJson.ContainsKey("bobot") && rubrikJson["bobot"] != null && int.TryParse(rubrikJson["bobot"].ToString(), out int b)) r.Bobot = b; else r.Bobot = 50;
                                 list.Add(r);
                             }
                         }
