@@ -2096,13 +2096,13 @@ namespace RpsObeGenerator
                         foreach (var item in arr)
                         {
                             if (item == null) continue;
-                            string val = item.ToString().Trim();
+                            string topik = item.ToString().Trim();
                             // Strips bullet and numbering prefixes that a model may add. For
                             // example, "- Minggu 3: Desain" becomes "Desain", and "4. Desain"
                             // becomes "Desain". Entries that end up empty are dropped.
-                            if (val.StartsWith("- ")) val = val.Substring(2).Trim();
-                            val = System.Text.RegularExpressions.Regex.Replace(val, @"^(Minggu\s+\d+|Topik\s+\d+|\d+)\s*[:.\-]\s*", "", System.Text.RegularExpressions.RegexOptions.IgnoreCase).Trim();
-                            if (!string.IsNullOrEmpty(val)) items.Add(val);
+                            if (topik.StartsWith("- ")) topik = topik.Substring(2).Trim();
+                            topik = System.Text.RegularExpressions.Regex.Replace(topik, @"^(Minggu\s+\d+|Topik\s+\d+|\d+)\s*[:.\-]\s*", "", System.Text.RegularExpressions.RegexOptions.IgnoreCase).Trim();
+                            if (!string.IsNullOrEmpty(topik)) items.Add(topik);
                         }
                         // An array with no usable entries leaves the existing topics in place.
                         if (items.Count > 0)
