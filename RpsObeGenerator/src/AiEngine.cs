@@ -388,9 +388,9 @@ namespace RpsObeGenerator
         /// </summary>
         private static List<CpmkItem> GenerateDomainCpmk(string mk, List<CplItem> cpls)
         {
-            string c1 = cpls != null && cpls.Count > 0 ? cpls[0].Kode : "CPL 01";
-            string c2 = cpls != null && cpls.Count > 1 ? cpls[1].Kode : c1;
-            string c3 = cpls != null && cpls.Count > 2 ? cpls[2].Kode : c2;
+            string cpl1 = cpls != null && cpls.Count > 0 ? cpls[0].Kode : "CPL 01";
+            string cpl2 = cpls != null && cpls.Count > 1 ? cpls[1].Kode : cpl1;
+            string cpl3 = cpls != null && cpls.Count > 2 ? cpls[2].Kode : cpl2;
 
             bool isTI = mk.ToLower().Contains("informatika") || mk.ToLower().Contains("web") || mk.ToLower().Contains("komputer") || mk.ToLower().Contains("data") || mk.ToLower().Contains("software");
             bool isBisnis = mk.ToLower().Contains("manajemen") || mk.ToLower().Contains("bisnis") || mk.ToLower().Contains("pemasaran");
@@ -400,36 +400,36 @@ namespace RpsObeGenerator
             {
                 return new List<CpmkItem>
                 {
-                    new CpmkItem("CPMK 1", "Mampu menjelaskan arsitektur inti, standar protokol teknologi, dan prinsip rekayasa dalam " + mk + ".", c1),
-                    new CpmkItem("CPMK 2", "Mampu merancang arsitektur sistem, basis data, dan antarmuka terintegrasi untuk " + mk + ".", c2),
-                    new CpmkItem("CPMK 3", "Mampu mengimplementasikan, menguji, dan menyebarkan prototipe aplikasi sistem " + mk + " yang andal.", c3)
+                    new CpmkItem("CPMK 1", "Mampu menjelaskan arsitektur inti, standar protokol teknologi, dan prinsip rekayasa dalam " + mk + ".", cpl1),
+                    new CpmkItem("CPMK 2", "Mampu merancang arsitektur sistem, basis data, dan antarmuka terintegrasi untuk " + mk + ".", cpl2),
+                    new CpmkItem("CPMK 3", "Mampu mengimplementasikan, menguji, dan menyebarkan prototipe aplikasi sistem " + mk + " yang andal.", cpl3)
                 };
             }
             else if (isHukum)
             {
                 return new List<CpmkItem>
                 {
-                    new CpmkItem("CPMK 1", "Mampu menguasai asas, teori yuridis, dan peraturan perundang-undangan positif dalam " + mk + ".", c1),
-                    new CpmkItem("CPMK 2", "Mampu menganalisis kasus hukum konkret dan menyusun draf dokumen legal dalam bidang " + mk + ".", c2),
-                    new CpmkItem("CPMK 3", "Mampu menyusun legal opinion komprehensif dan mempertanggungjawabkan telaah yuridis " + mk + ".", c3)
+                    new CpmkItem("CPMK 1", "Mampu menguasai asas, teori yuridis, dan peraturan perundang-undangan positif dalam " + mk + ".", cpl1),
+                    new CpmkItem("CPMK 2", "Mampu menganalisis kasus hukum konkret dan menyusun draf dokumen legal dalam bidang " + mk + ".", cpl2),
+                    new CpmkItem("CPMK 3", "Mampu menyusun legal opinion komprehensif dan mempertanggungjawabkan telaah yuridis " + mk + ".", cpl3)
                 };
             }
             else if (isBisnis)
             {
                 return new List<CpmkItem>
                 {
-                    new CpmkItem("CPMK 1", "Mampu memahami dan menganalisis konsep fondasional serta dinamika pasar dalam " + mk + ".", c1),
-                    new CpmkItem("CPMK 2", "Mampu merumuskan analisis data dan perencanaan strategis untuk pemecahan masalah " + mk + ".", c2),
-                    new CpmkItem("CPMK 3", "Mampu menyusun proposal rencana bisnis terpadu dan mengevaluasi kinerja luaran dalam " + mk + ".", c3)
+                    new CpmkItem("CPMK 1", "Mampu memahami dan menganalisis konsep fondasional serta dinamika pasar dalam " + mk + ".", cpl1),
+                    new CpmkItem("CPMK 2", "Mampu merumuskan analisis data dan perencanaan strategis untuk pemecahan masalah " + mk + ".", cpl2),
+                    new CpmkItem("CPMK 3", "Mampu menyusun proposal rencana bisnis terpadu dan mengevaluasi kinerja luaran dalam " + mk + ".", cpl3)
                 };
             }
             else
             {
                 return new List<CpmkItem>
                 {
-                    new CpmkItem("CPMK 1", "Mampu memahami, menjelaskan, dan menganalisis prinsip inti serta kerangka teoretis " + mk + ".", c1),
-                    new CpmkItem("CPMK 2", "Mampu merancang, memformulasikan solusi terapan, dan mengeksekusi proyek studi kasus dalam domain " + mk + ".", c2),
-                    new CpmkItem("CPMK 3", "Mampu mengevaluasi, memvalidasi kualitas luaran, dan mengomunikasikan pertanggungjawaban proyek profesional " + mk + ".", c3)
+                    new CpmkItem("CPMK 1", "Mampu memahami, menjelaskan, dan menganalisis prinsip inti serta kerangka teoretis " + mk + ".", cpl1),
+                    new CpmkItem("CPMK 2", "Mampu merancang, memformulasikan solusi terapan, dan mengeksekusi proyek studi kasus dalam domain " + mk + ".", cpl2),
+                    new CpmkItem("CPMK 3", "Mampu mengevaluasi, memvalidasi kualitas luaran, dan mengomunikasikan pertanggungjawaban proyek profesional " + mk + ".", cpl3)
                 };
             }
         }
@@ -663,7 +663,6 @@ namespace RpsObeGenerator
             string c1 = cpmks.Count > 0 ? cpmks[0].Kode : "CPMK 1";
             string c2 = cpmks.Count > 1 ? cpmks[1].Kode : "CPMK 2";
             string c3 = cpmks.Count > 2 ? cpmks[2].Kode : "CPMK 3";
-            string c4 = cpmks.Count > 3 ? cpmks[3].Kode : "CPMK 4";
 
             // The same duration line is appended to every week's method text. For example, 2 SKS
             // gives "TM 90; BT 120; BM 120 menit".
@@ -1330,7 +1329,6 @@ namespace RpsObeGenerator
             string c1 = cpmks.Count > 0 ? cpmks[0].Kode : "CPMK 1";
             string c2 = cpmks.Count > 1 ? cpmks[1].Kode : "CPMK 2";
             string c3 = cpmks.Count > 2 ? cpmks[2].Kode : "CPMK 3";
-            string c4 = cpmks.Count > 3 ? cpmks[3].Kode : "CPMK 4";
 
             if (targetTugas >= 1)
             {
@@ -1420,7 +1418,6 @@ namespace RpsObeGenerator
             string c1 = cpmks.Count > 0 ? cpmks[0].Kode : "CPMK 1";
             string c2 = cpmks.Count > 1 ? cpmks[1].Kode : "CPMK 2";
             string c3 = cpmks.Count > 2 ? cpmks[2].Kode : "CPMK 3";
-            string c4 = cpmks.Count > 3 ? cpmks[3].Kode : "CPMK 4";
 
             // Rubrik for Tugas 1 (Weight 50 each)
             list.Add(new RubrikItem

@@ -35,16 +35,14 @@ namespace RpsObeGenerator
                     // matches any name containing it. ToLower uses the current culture, which can
                     // change how some letters fold before matching.
                     bool isCreative = System.Text.RegularExpressions.Regex.IsMatch(namaMkLower, @"(creative writing|writing|penulisan kreatif|sastra|literature|puisi|prosa|cerpen|fiksi|drama|skenario)");
-                    bool isAcademic = System.Text.RegularExpressions.Regex.IsMatch(namaMkLower, @"(grammar|tata bahasa|linguistik|linguistics|sintaksis|syntax|fonologi|morfologi|semantik|pragmatik|translation|penerjemahan)");
                     // The short keyword "ept" matches only as a whole word, so words such as
                     // "concept" do not route a course to the test-prep scenario.
                     bool isTest = System.Text.RegularExpressions.Regex.IsMatch(namaMkLower, @"(toefl|ielts|toeic|proficiency|kemahiran|\bept\b|duolingo|structure|vocabulary)");
                     // The order of the checks sets the priority. A name matching both the test and
                     // creative patterns, or test and grammar, gets the test-prep scenario;
                     // creative beats grammar. For example, "Writing for TOEFL" matches isTest and
-                    // isCreative and lands here. isAcademic is computed but never consulted,
-                    // because every name that is neither test nor creative falls into the grammar
-                    // scenario anyway.
+                    // isCreative and lands here. Every name that is neither test nor creative
+                    // falls into the grammar scenario.
                     if (isTest)
                     {
                         // The isEnglish flag is honoured only inside the LiteratureLanguage case.
