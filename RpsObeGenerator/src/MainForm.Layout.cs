@@ -231,25 +231,25 @@ namespace RpsObeGenerator
             // UTS
             ToolStripMenuItem titemUtsToolbar = new ToolStripMenuItem("📝 Generate Soal UTS (Ujian Tengah Semester) ▸");
             titemUtsToolbar.Click += delegate(object s, EventArgs e) { QuickGenerateSoal("UTS", "Esai / Uraian Analitis (OBE)"); };
-            ToolStripMenuItem submenuUtsToolbar = new ToolStripMenuItem("✍️ Bentuk Esai / Uraian Analitis (OBE)");
-            submenuUtsToolbar.Click += delegate(object s, EventArgs e) { QuickGenerateSoal("UTS", "Esai / Uraian Analitis (OBE)"); };
+            ToolStripMenuItem submenuEsaiUtsToolbar = new ToolStripMenuItem("✍️ Bentuk Esai / Uraian Analitis (OBE)");
+            submenuEsaiUtsToolbar.Click += delegate(object s, EventArgs e) { QuickGenerateSoal("UTS", "Esai / Uraian Analitis (OBE)"); };
             ToolStripMenuItem submenuPgUtsToolbar = new ToolStripMenuItem("🔘 Bentuk Pilihan Ganda (Multiple Choice)");
             submenuPgUtsToolbar.Click += delegate(object s, EventArgs e) { QuickGenerateSoal("UTS", "Pilihan Ganda (Multiple Choice)"); };
             ToolStripMenuItem submenuCampuranUtsToolbar = new ToolStripMenuItem("🔀 Bentuk Campuran (Pilihan Ganda + Esai)");
             submenuCampuranUtsToolbar.Click += delegate(object s, EventArgs e) { QuickGenerateSoal("UTS", "Campuran (Pilihan Ganda + Esai)"); };
-            titemUtsToolbar.DropDownItems.AddRange(new ToolStripItem[] { submenuUtsToolbar, submenuPgUtsToolbar, submenuCampuranUtsToolbar });
+            titemUtsToolbar.DropDownItems.AddRange(new ToolStripItem[] { submenuEsaiUtsToolbar, submenuPgUtsToolbar, submenuCampuranUtsToolbar });
             menuSoalToolbar.Items.Add(titemUtsToolbar);
 
             // UAS
             ToolStripMenuItem titemUasToolbar = new ToolStripMenuItem("📝 Generate Soal UAS (Ujian Akhir Semester) ▸");
             titemUasToolbar.Click += delegate(object s, EventArgs e) { QuickGenerateSoal("UAS", "Esai / Uraian Analitis (OBE)"); };
-            ToolStripMenuItem submenuUasToolbar = new ToolStripMenuItem("✍️ Bentuk Esai / Uraian Analitis (OBE)");
-            submenuUasToolbar.Click += delegate(object s, EventArgs e) { QuickGenerateSoal("UAS", "Esai / Uraian Analitis (OBE)"); };
+            ToolStripMenuItem submenuEsaiUasToolbar = new ToolStripMenuItem("✍️ Bentuk Esai / Uraian Analitis (OBE)");
+            submenuEsaiUasToolbar.Click += delegate(object s, EventArgs e) { QuickGenerateSoal("UAS", "Esai / Uraian Analitis (OBE)"); };
             ToolStripMenuItem submenuPgUasToolbar = new ToolStripMenuItem("🔘 Bentuk Pilihan Ganda (Multiple Choice)");
             submenuPgUasToolbar.Click += delegate(object s, EventArgs e) { QuickGenerateSoal("UAS", "Pilihan Ganda (Multiple Choice)"); };
             ToolStripMenuItem submenuCampuranUasToolbar = new ToolStripMenuItem("🔀 Bentuk Campuran (Pilihan Ganda + Esai)");
             submenuCampuranUasToolbar.Click += delegate(object s, EventArgs e) { QuickGenerateSoal("UAS", "Campuran (Pilihan Ganda + Esai)"); };
-            titemUasToolbar.DropDownItems.AddRange(new ToolStripItem[] { submenuUasToolbar, submenuPgUasToolbar, submenuCampuranUasToolbar });
+            titemUasToolbar.DropDownItems.AddRange(new ToolStripItem[] { submenuEsaiUasToolbar, submenuPgUasToolbar, submenuCampuranUasToolbar });
             menuSoalToolbar.Items.Add(titemUasToolbar);
 
             // KUIS

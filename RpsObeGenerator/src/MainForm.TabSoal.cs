@@ -184,13 +184,13 @@ namespace RpsObeGenerator
                 MessageBox.Show("Parameter naskah asesmen berhasil disinkronkan dengan data RPS mata kuliah '" + _rps.NamaMK + "'.", "Sinkronisasi Berhasil", MessageBoxButtons.OK, MessageBoxIcon.Information);
             };
 
-            Button btnSoalGrid = new Button { Text = "Kisi-Kisi Soal", Size = new Size(110, 32), BackColor = Color.White, ForeColor = Color.FromArgb(51, 65, 85), FlatStyle = FlatStyle.Flat, Font = new Font("Segoe UI", 8.5F, FontStyle.Bold), Cursor = Cursors.Hand };
-            btnSoalGrid.FlatAppearance.BorderColor = Color.FromArgb(203, 213, 225);
-            btnSoalGrid.Click += new EventHandler(BtnKisiKisiSoal_Click);
+            Button btnKisiKisiSoal = new Button { Text = "Kisi-Kisi Soal", Size = new Size(110, 32), BackColor = Color.White, ForeColor = Color.FromArgb(51, 65, 85), FlatStyle = FlatStyle.Flat, Font = new Font("Segoe UI", 8.5F, FontStyle.Bold), Cursor = Cursors.Hand };
+            btnKisiKisiSoal.FlatAppearance.BorderColor = Color.FromArgb(203, 213, 225);
+            btnKisiKisiSoal.Click += new EventHandler(BtnKisiKisiSoal_Click);
 
             // The buttons sit in one non-wrapping row 38 px high. On a narrow window the buttons
             // at the end are cut off rather than moved to a new line.
-            paramPanelRow3.Controls.AddRange(new Control[] { btnGenerateSoalAi, btnRegenerateSoal, btnChatAiDialog, btnExportSoalDocx, btnOpenWordSoal, btnExportLms, btnSoalGrid, btnLoadFromRps });
+            paramPanelRow3.Controls.AddRange(new Control[] { btnGenerateSoalAi, btnRegenerateSoal, btnChatAiDialog, btnExportSoalDocx, btnOpenWordSoal, btnExportLms, btnKisiKisiSoal, btnLoadFromRps });
 
             // Row 4: Direct AI Chat Input Bar inline at top
             TableLayoutPanel quickChatTable = new TableLayoutPanel { Dock = DockStyle.Top, Height = 36, ColumnCount = 4, RowCount = 1, BackColor = Color.FromArgb(245, 243, 255), Padding = new Padding(4, 3, 4, 3) };
