@@ -353,10 +353,10 @@ namespace RpsObeInstaller
                     return;
                 }
 
-                string parentPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Dist\\" + resourceName);
-                if (File.Exists(parentPath))
+                string distPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Dist\\" + resourceName);
+                if (File.Exists(distPath))
                 {
-                    File.Copy(parentPath, targetPath, true);
+                    File.Copy(distPath, targetPath, true);
                     return;
                 }
                 return;
